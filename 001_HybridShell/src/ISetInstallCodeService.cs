@@ -1,0 +1,9 @@
+namespace HybridShell
+{
+    using Renbevia.Core;
+
+    public interface ISetInstallCodeService : IClientService
+    {
+        bool SetInstallCode(object viewModel);
+    }
+}

@@ -1,0 +1,8 @@
+namespace HybridShell
+{
+    public enum ModuleTerminationKind
+    {
+        InstantTermination = 0,
+        TerminationRequest = 1
+    }
+}

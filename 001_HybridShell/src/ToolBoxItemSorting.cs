@@ -1,0 +1,8 @@
+namespace HybridShell
+{
+    public enum ToolBoxItemSorting
+    {
+        GroupedByCategory = 0,
+        FreeOrder = 1
+    }
+}

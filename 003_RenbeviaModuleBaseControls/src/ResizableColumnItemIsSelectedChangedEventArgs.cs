@@ -1,0 +1,14 @@
+using System;
+
+namespace Renbevia.ModuleBase.Controls
+{
+    internal class ResizableColumnItemIsSelectedChangedEventArgs : EventArgs
+    {
+        public ResizableColumnItemIsSelectedChangedEventArgs(bool multiselect)
+        {
+            Multiselect = multiselect;
+        }
+
+        public bool Multiselect { get; }
+    }
+}
