@@ -151,7 +151,7 @@ namespace HybridShell
             {
                 if (betaModuleData.ExpirationDate < DateTime.Today)
                 {
-                    messageService.ShowBlockingMessage(callingViewModel, ShellTexts.ActivationKeyHasExpiredText, MessageIntention.Information);
+                    messageService.ShowBlockingMessage(callingViewModel, ShellTexts.ActivationKeyHasExpiredText, MessageIntention.Info);
                     continue;
                 }
                 if (betaModuleData.FeatureToggles != null && betaModuleData.FeatureToggles.Any())
@@ -160,7 +160,7 @@ namespace HybridShell
                 }
                 var moduleActivationFeedback = string.Format(ShellTexts.ActivationKeyAddedText,
                     betaModuleData.ModuleFullName, betaModuleData.ExpirationDate.ToShortDateString());
-                messageService.ShowBlockingMessage(callingViewModel, moduleActivationFeedback, MessageIntention.Information);
+                messageService.ShowBlockingMessage(callingViewModel, moduleActivationFeedback, MessageIntention.Info);
                 ClientServiceManager.Current.GetService<IEventAggregatorService>().Publish(new ChangeMainMenuItemIsVisible((int)betaModuleData.ModuleKey, true));
                 numberOfActivations++;
             }

@@ -241,7 +241,7 @@ namespace HybridShell
 					service.ShowBlockingMessage(
 						callingViewModel,
 						"Die globale Mandantenauswahl ist schon aktiv. Bitte wählen Sie zuerst einen globlen Mandanten aus.",
-						MessageIntention.Information);
+						MessageIntention.Info);
 					return false;
 				}
 

@@ -728,7 +728,7 @@ public class LoginViewModel : ViewModelBase
                     this,
                     questionText,
                     FeedbackMessageIntention.Question,
-                    DefaultButton.Left))
+                    DefaultButton.Yes))
                 {
                     break;
                 }
@@ -1199,7 +1199,7 @@ public class LoginViewModel : ViewModelBase
         if (!this.GetService<IMessageService>().GetBlockingYesNoFeedback(this,
                 "Möchten Sie wirklich eine Reparatur des Renbevia Clients ausführen?",
                 FeedbackMessageIntention.Warning,
-                DefaultButton.Right))
+                DefaultButton.No))
         {
             return;
         }
@@ -1677,7 +1677,7 @@ public class LoginViewModel : ViewModelBase
             if (this.GetService<IMessageService>().GetBlockingYesNoFeedback(this,
                 ShellTexts.NewPatchAvailableText + ShellTexts.ChoiceApplyPatch,
                 FeedbackMessageIntention.Question,
-                DefaultButton.Right))
+                DefaultButton.No))
             {
                 await patchService.ApplyOnlinePatchAndCheckForDllPatchAsync(this, "", false);
                 return await CheckCacheEnvironment(jId);
@@ -1955,7 +1955,7 @@ public class LoginViewModel : ViewModelBase
                 this,
                 commonReturnValue.ErrorText,
                 FeedbackMessageIntention.Warning,
-                DefaultButton.Right);
+                DefaultButton.No);
 
             if (!buttonResult)
             {
@@ -1999,7 +1999,7 @@ public class LoginViewModel : ViewModelBase
                     this,
                     ShellTexts.PasswordExpiredWantToChangeQuestionText,
                     FeedbackMessageIntention.Question,
-                    DefaultButton.Left))
+                    DefaultButton.Yes))
                 {
                     this.oldPasswordForPasswordChange = this.Password; // Storing this is required by the change password use case.
 
@@ -2030,7 +2030,7 @@ public class LoginViewModel : ViewModelBase
                     this,
                     ShellTexts.PasswordAboutToExpireWantToChangeQuestionText,
                     FeedbackMessageIntention.Question,
-                    DefaultButton.Left))
+                    DefaultButton.Yes))
                 {
                     this.oldPasswordForPasswordChange = this.Password; // Storing this is required by the change password use case.
 

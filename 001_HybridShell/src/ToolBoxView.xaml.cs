@@ -75,7 +75,7 @@ namespace HybridShell
                         var messageService = Renbevia.Core.ClientServiceManager.Current.GetService<Renbevia.Core.IMessageService>();
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            messageService.ShowBlockingMessage(DataContext, HybridShell.Resources.ExceptionTexts.CouldNotAddToToolboxSinceAlreadyAdded, Renbevia.Core.MessageIntention.Information);
+                            messageService.ShowBlockingMessage(DataContext, HybridShell.Resources.ExceptionTexts.CouldNotAddToToolboxSinceAlreadyAdded, Renbevia.Core.MessageIntention.Info);
                         }), System.Windows.Threading.DispatcherPriority.Normal);
                         return;
                     }

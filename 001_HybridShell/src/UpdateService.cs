@@ -747,7 +747,7 @@ namespace HybridShell
                     if (Helpers.IsRenbeviaSignatureInFile(msiFilename))
                     {
                         msgService.ShowBlockingMessage(viewModel, string.Format("Ihre Clientversion wird auf die Clientversion {0} aktualisiert.", requiredClientVersion),
-                            MessageIntention.Information);
+                            MessageIntention.Info);
                     }
                     else if (
                         !msgService.GetBlockingYesNoFeedback(viewModel,

@@ -68,7 +68,7 @@ namespace Renbevia.ModuleBase.Controls
         {
             if (string.IsNullOrWhiteSpace(key) || string.IsNullOrWhiteSpace(value))
             {
-                ClientServiceManager.Current.GetService<ILoggingService>().Log("Wert verworfen da leerer Eintrag vorhanden. Key: " + key + " Value: " + value, ErrorSeverity.Debug);
+                ClientServiceManager.Current.GetService<ILoggingService>().Log("Wert verworfen da leerer Eintrag vorhanden. Key: " + key + " Value: " + value, ErrorSeverity.DebugMessage);
                 return;
             }
 

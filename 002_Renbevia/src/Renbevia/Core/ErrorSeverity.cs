@@ -1,0 +1,13 @@
+namespace Renbevia.Core
+{
+    public enum ErrorSeverity
+    {
+        DebugMessage,
+        Normal,
+        Information,
+        Warning,
+        Error,
+        Critical,
+        HighImportance,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Renbevia.Core
+{
+    public enum FeedbackMessageIntention
+    {
+        Question,
+        Warning,
+    }
+}

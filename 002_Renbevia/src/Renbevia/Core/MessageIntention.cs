@@ -1,0 +1,10 @@
+namespace Renbevia.Core
+{
+    public enum MessageIntention
+    {
+        Neutral,
+        Info,
+        Warning,
+        Error,
+    }
+}
