@@ -114,6 +114,7 @@ namespace Renbevia.ModuleBase.Controls
                                  IsActionOnEnterExecute)
                         {
                             ExecuteActionCommand();
+                            RaiseActionTriggeredEvent(inputTextBox.Text);
                             e.Handled = true;
                             this.Dispatcher.BeginInvoke(new Action(() =>
                             {
@@ -126,6 +127,7 @@ namespace Renbevia.ModuleBase.Controls
                 case Key.F5:
                     {
                         ExecuteActionCommand();
+                        RaiseActionTriggeredEvent(inputTextBox.Text);
                         e.Handled = true;
                         break;
                     }

@@ -24,7 +24,7 @@ namespace Renbevia.ModuleBase.Controls
 		public ColumnFilter(DataGridColumn column)
 		{
 			Column = column;
-			ColumnType = DataGridHelper.IsColumnBoolean(Column) ? ColumnType.Boolean : ColumnType.String;
+			ColumnType = DataGridHelper.IsColumnBoolean(Column) ? ColumnType.Boolean : ColumnType.Text;
 		}
 
 		#region props

@@ -170,7 +170,7 @@ namespace Renbevia.ModuleBase.Controls
 
 				UpdateTextToCurrentNumber();
 
-				if (InputMode == NumberInputMode.Number)
+				if (InputMode == NumberInputMode.AddOnRightEnd)
 				{
 					SetSelectionStartFromRight(0);
 				}
@@ -233,7 +233,7 @@ namespace Renbevia.ModuleBase.Controls
 					return true;
 				}
 			}
-			else if (InputMode == NumberInputMode.Number)
+			else if (InputMode == NumberInputMode.AddOnRightEnd)
 			{
 				// remove decimal point
 				if (!string.IsNullOrEmpty(numberCulture.NumberFormat.CurrencyDecimalSeparator))

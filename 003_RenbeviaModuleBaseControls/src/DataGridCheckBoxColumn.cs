@@ -33,7 +33,7 @@ namespace Renbevia.ModuleBase.Controls
             {
                 if (_noFocusEditingElementStyle == null)
                 {
-                    Style style = new Style(typeof(CheckBox))
+                    Style style = new Style(typeof(System.Windows.Controls.CheckBox))
                     {
                         Setters =
                         {

@@ -163,6 +163,7 @@ namespace Renbevia.ModuleBase.Controls
             if (null != rootElement)
             {
                 dropDownButtonElement = GetTemplateChild(DropDownButtonElementName) as ToggleButton;
+                if (null != dropDownButtonElement) dropDownButtonElement.IsMouseCapturedChanged += dropDownButtonElement_IsMouseCapturedChanged;
                 primaryComboBoxElement = GetTemplateChild(PrimaryComboBoxElementName) as ComboBox;
                 popupElement = GetTemplateChild(popupElementName) as Popup;
                 if (null != popupElement)

@@ -4,7 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Renbevia.Core.Helpers;
+using Helpers = Renbevia.Core.Helpers;
 using Renbevia.ModuleBase.Resources;
 using Xceed.Wpf.DataGrid;
 using System.ComponentModel;
@@ -290,6 +290,7 @@ namespace Renbevia.ModuleBase.Controls
 				{
 					dataGridElement.LayoutUpdated += new EventHandler(DataGridElement_LayoutUpdated);
 					dataGridElement.MouseDown += new MouseButtonEventHandler(DataGridElement_MouseDown);
+					dataGridElement.PreviewKeyDown += new KeyEventHandler(dataGridElement_PreviewKeyDown);
 				}
 
 				GotKeyboardFocus += new KeyboardFocusChangedEventHandler(DropDownInfoGrid_GotKeyboardFocus);

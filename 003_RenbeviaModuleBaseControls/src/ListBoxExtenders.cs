@@ -402,7 +402,7 @@ namespace Renbevia.ModuleBase.Controls
         private static void OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             if ((Keyboard.Modifiers & ModifierKeys.Control) != 0 ||
-                !(sender is ItemsControl itemsControl))
+                !(sender is System.Windows.Controls.ItemsControl itemsControl))
             {
                 return;
             }

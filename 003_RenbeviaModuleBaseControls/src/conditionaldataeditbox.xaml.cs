@@ -76,9 +76,9 @@ namespace Renbevia.ModuleBase.Controls
 		}
 
 		public TextStringValue(string val, int maxLen)
-			: this(val)
 		{
 			this.MaxLength = maxLen;
+			this.Value = val;
 		}
 
 		public override string ToString()
@@ -247,9 +247,9 @@ namespace Renbevia.ModuleBase.Controls
 		}
 
 		public IntegerStringValue(string val, int maxLength)
-			: this(val)
 		{
 			this.MaxLength = maxLength;
+			this.Value = val;
 		}
 
 		public override string ToString()
@@ -524,7 +524,7 @@ namespace Renbevia.ModuleBase.Controls
 		{
 			if (this.Value is CurrencyValue)
 			{
-				this.Value = this.CurrencyDataInput.Value;
+				((CurrencyValue)this.Value).Value = this.CurrencyDataInput.Value;
 			}
 		}
 
@@ -532,7 +532,7 @@ namespace Renbevia.ModuleBase.Controls
 		{
 			if (this.Value is TextStringValue)
 			{
-				this.Value = this.TextDataInput.Text;
+				((TextStringValue)this.Value).Value = this.TextDataInput.Text;
 			}
 		}
 
@@ -540,7 +540,7 @@ namespace Renbevia.ModuleBase.Controls
 		{
 			if (this.Value is DateValue)
 			{
-				this.Value = this.DateDataInput.SelectedDate;
+				((DateValue)this.Value).Value = this.DateDataInput.SelectedDate;
 			}
 		}
 
@@ -548,7 +548,7 @@ namespace Renbevia.ModuleBase.Controls
 		{
 			if (this.Value is ComboTextValue)
 			{
-				this.Value = this.TextDataCombo.Text;
+				((ComboTextValue)this.Value).Value = this.TextDataCombo.Text;
 			}
 		}
 
@@ -556,7 +556,7 @@ namespace Renbevia.ModuleBase.Controls
 		{
 			if (this.Value is IntegerStringValue)
 			{
-				this.Value = this.IntegerDataInput.Text;
+				((IntegerStringValue)this.Value).Value = this.IntegerDataInput.Text;
 			}
 		}
 	}
