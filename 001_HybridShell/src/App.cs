@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Net;
@@ -593,6 +594,11 @@ namespace HybridShell
             if (!ClientServiceManager.Current.HasService<IUserLogService>())
             {
                 ClientServiceManager.Current.AddService<IUserLogService>(new UserLogService());
+            }
+
+            if (!ClientServiceManager.Current.HasService<IDialogHelperService>())
+            {
+                ClientServiceManager.Current.AddService<IDialogHelperService>(new Renbevia.ModuleBase.Controls.DialogHelperService());
             }
             // Preparing UpdateService
             if (!ClientServiceManager.Current.HasService<IUpdateService>())

@@ -24,6 +24,7 @@ using Renbevia.Win32;
 using Helpers = Renbevia.Core.Helpers;
 using HybridShell.Resources;
 using Renbevia.ShellInfrastructure.Resources;
+using ShellTexts = HybridShell.Resources.ShellTexts;
 using System.Security.Cryptography;
 using System.Text;
 using CacheObjectSubstitute;
@@ -1649,7 +1650,7 @@ public class LoginViewModel : ViewModelBase
         var cacheEnvCheckState =
             await updateService.CheckCacheEnvironmentAsync(this, jId);
 
-        if (cacheEnvCheckState == CacheEnvironmentResult.Ok)
+        if (cacheEnvCheckState == CacheEnvironmentResult.Passed)
         {
             updateService.HandleAvailableGuiHotFixes(this, patchService.GetInstalledHotFixes(this));
             return true;

@@ -24,6 +24,7 @@ using Renbevia.Win32;
 using System.ServiceModel;
 using Renbevia.ShellInfrastructure;
 using HybridShell.MenuStateWebService;
+using ShellTexts = HybridShell.Resources.ShellTexts;
 
 namespace HybridShell
 {
@@ -1365,7 +1366,7 @@ namespace HybridShell
             {
                 return ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(this);
             }
-            catch (System.Collections.Generic.KeyNotFoundException)
+            catch (InvalidOperationException)
             {
                 ClientServiceManager.Current.GetService<ILoggingService>().Log("Fetching of ModuleContext failed. Using fallback method");
                 return ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(Application.Current);

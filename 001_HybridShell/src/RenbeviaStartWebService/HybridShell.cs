@@ -12,7 +12,7 @@ namespace HybridShell.RenbeviaStartWebService {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://renbevia.de/Anwendung", ConfigurationName="RenbeviaStartWebService.RenbeviaStartSoap")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://service.example/Anwendung", ConfigurationName="RenbeviaStartWebService.RenbeviaStartSoap")]
     public interface RenbeviaStartSoap {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://renbevia.de/Anwendung/SYS.START.RenbeviaStart.ChkWebServiceCall", ReplyAction="*")]
@@ -28,7 +28,7 @@ namespace HybridShell.MenuStateWebService {
     using System;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://renbevia.de/Anwendung", ConfigurationName="MenuStateWebService.ManagerMenuSoap")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://service.example/Anwendung", ConfigurationName="MenuStateWebService.ManagerMenuSoap")]
     public interface ManagerMenuSoap {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://renbevia.de/Anwendung/SYS.HYBRIDSHELL.ManagerMenu.GetMenu", ReplyAction="*")]

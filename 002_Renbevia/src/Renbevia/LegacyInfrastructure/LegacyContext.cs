@@ -4,11 +4,36 @@ namespace Renbevia.LegacyInfrastructure
 {
     public class LegacyContext : ILegacyContext
     {
+        private static volatile LegacyContext connected;
+
         private long mandatorNumber;
+
+        private object cacheFactory;
+
+        /// <summary>
+        /// The context whose connection was set last; the static call helpers
+        /// (<see cref="CacheLegacyAccessHelpers"/>, Renbevia.Connection.CacheWebserviceHelpers) use its connection.
+        /// </summary>
+        internal static LegacyContext Connected => connected;
 
         public string JId { get; set; }
 
-        public object CacheFactory { get; set; }
+        public object CacheFactory
+        {
+            get => this.cacheFactory;
+            set
+            {
+                this.cacheFactory = value;
+                if (value != null)
+                {
+                    connected = this;
+                }
+                else if (connected == this)
+                {
+                    connected = null;
+                }
+            }
+        }
 
         public string RenbeviaUserName { get; set; }
 

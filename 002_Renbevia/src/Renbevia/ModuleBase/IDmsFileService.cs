@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Renbevia.Dms.Core;
 
 namespace Renbevia.ModuleBase
 {
@@ -38,5 +39,16 @@ namespace Renbevia.ModuleBase
         /// Lets the user choose a file; null when the user cancels.
         /// </summary>
         IDmsFileModel SelectFile(object callingViewModel, SelectFileType selectFileType, List<IDmsLongPath> preSelectedFolders, IDmsFileId preSelectedFile, MandatorFilterOptions mandatorFilterOptions);
+
+        /// <summary>
+        /// The file with its properties.
+        /// </summary>
+        /// <exception cref="DmsFileNotFoundException">The server holds no such file.</exception>
+        DmsFileModel GetDmsFileModel(object callingViewModel, string longPath, string fileId);
+
+        /// <summary>
+        /// The files of the folder with their properties.
+        /// </summary>
+        List<DmsFileModel> GetFiles(object callingViewModel, IDmsLongPath longPath);
     }
 }

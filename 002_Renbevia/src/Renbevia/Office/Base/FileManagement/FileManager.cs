@@ -595,7 +595,7 @@ namespace Renbevia.Office.Base.FileManagement
                 customDocumentProperty.Value = "'" +
                                                customDocumentProperty.Name + "'";
 
-                Marshal.FinalReleaseComObject(customDocumentProperty);
+                if (Marshal.IsComObject((object)customDocumentProperty)) Marshal.FinalReleaseComObject(customDocumentProperty);
             }
             doc.Range(Type.Missing, Type.Missing).Fields.Update();
             ClientServiceManager.Current.GetService<ILoggingService>().Log("After Update CustomDocumentProperties");
@@ -611,7 +611,7 @@ namespace Renbevia.Office.Base.FileManagement
                     resultText);
 
                 doc.Close(Word.WdSaveOptions.wdDoNotSaveChanges);
-                Marshal.ReleaseComObject(doc);
+                if (Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
                 doc = null;
                 ClientServiceManager.Current.GetService<ILoggingService>().Log("return resultText:" + resultText);
                 return resultText;
@@ -661,7 +661,7 @@ namespace Renbevia.Office.Base.FileManagement
                 System.Type.Missing);
 
             doc.Close(Word.WdSaveOptions.wdDoNotSaveChanges);
-            Marshal.ReleaseComObject(doc);
+            if (Marshal.IsComObject(doc)) Marshal.ReleaseComObject(doc);
             doc = null;
             var result = File.ReadAllText(temp);
             ClientServiceManager.Current.GetService<ILoggingService>().Log("result.Length" + result.Length.ToString());
@@ -702,7 +702,7 @@ namespace Renbevia.Office.Base.FileManagement
             ObjectCheck.ThrowIfObjectIsNull(jId, "jId");
 
             var checkResult = CacheLegacyAccessHelpers.PerformCacheCall(
-                "OM.Manager.GetEmailInfo", "CO", id);
+                "OM.Manager.GetEmailInfo", ProgramType.SBDMS, id);
             ClientServiceManager.Current.GetService<ILoggingService>().Log("OM.Manager.GetEmailInfo:" + checkResult);
             if (!string.IsNullOrEmpty(checkResult))
             {
@@ -745,7 +745,7 @@ namespace Renbevia.Office.Base.FileManagement
                 {
                     winWord.Quit(Microsoft.Office.Interop.Word.WdSaveOptions.wdDoNotSaveChanges);
 
-                    Marshal.ReleaseComObject(winWord);
+                    if (Marshal.IsComObject(winWord)) Marshal.ReleaseComObject(winWord);
                     winWord = null;
                 }
             }

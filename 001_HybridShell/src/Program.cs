@@ -1,0 +1,13 @@
+using System;
+
+namespace HybridShell
+{
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main()
+        {
+            App.Start();
+        }
+    }
+}

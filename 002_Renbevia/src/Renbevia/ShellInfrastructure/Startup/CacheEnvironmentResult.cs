@@ -1,0 +1,16 @@
+namespace Renbevia.ShellInfrastructure
+{
+    /// <summary>
+    /// Result of the check of the database server environment at login.
+    /// </summary>
+    public enum CacheEnvironmentResult
+    {
+        Passed,
+        NotCorrectDb,
+        CacheError,
+        EnvironmentFailed,
+        Cancelled,
+        LaterServerVersion,
+        LaterClientVersion,
+    }
+}

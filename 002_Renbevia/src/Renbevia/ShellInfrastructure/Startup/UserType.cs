@@ -1,0 +1,9 @@
+namespace Renbevia.ShellInfrastructure
+{
+    public enum UserType
+    {
+        Client,
+        Server,
+        Workflow,
+    }
+}
