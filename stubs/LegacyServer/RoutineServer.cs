@@ -13,8 +13,8 @@
  *   {"op":"disconnect"}                                -> no answer, the server closes the connection
  *   any failure (unknown routine/class/method, no connect yet) -> {"ok":false,"error":"text"}
  * Arguments are strings; a missing argument reads as "". A connection gets a process id (JId) at
- * "connect"; a user logs in on a JId. When the connection ends, its JId is dropped unless a user is
- * still logged in on it (a stale login, seen by the next login of that user).
+ * "connect"; a user logs in on a JId. A JId stays known after its connection ends, as a server process
+ * id does (a login left on it is a stale login, seen by the next login of that user).
  *
  * Result forms (see the routine table below):
  *   pieces  "ERC\u0016ERX\u0016piece2\u0016..." - ERC 0 = success, ERX the error text; an unknown JId
@@ -228,10 +228,6 @@ namespace LegacyServer
                     if (session != null)
                     {
                         session.Connected = false;
-                        if (session.User == null)
-                        {
-                            this.sessions.Remove(session.JId);
-                        }
                     }
                 }
             }

@@ -30,7 +30,7 @@ namespace LegacyServer
         public bool IsReleaseCandidate;
 
         /// <summary>duplexPAR values, key "section,group,name".</summary>
-        public Dictionary<string, string> Parameters = new Dictionary<string, string> { ["CTRL,UPDATE,AutoDownloadUpdate"] = "0" };
+        public Dictionary<string, string> Parameters = new Dictionary<string, string> { ["CTRL,UPDATE,AutoDownloadUpdate"] = "0", ["CTRL,VERSION,DbVersion"] = "202601" };
 
         /// <summary>Installed hot fixes as HotfixAusgabe returns them (HotFixId, BuildIdGui, Version, PatchVersion, Information).</summary>
         public JArray HotFixes = new JArray();
