@@ -134,6 +134,19 @@ namespace Renbevia.ShellInfrastructure
                 var legacyContext = new LegacyContext { RenbeviaApplicationPath = AppDomain.CurrentDomain.BaseDirectory };
                 moduleService.RegisterViewModel(application, new ModuleContext(AppDomain.CurrentDomain.FriendlyName, legacyContext));
             }
+
+            // A host process of the office helper names its server in the application's context; it is
+            // connected here, as the shell's login connects the shell.
+            var hostContext = isMainProcess || application == null ? null : moduleService.GetModuleContext(application);
+            var hostLegacyContext = hostContext?.LegacyContext;
+            if (hostLegacyContext != null && hostLegacyContext.CacheFactory == null && !string.IsNullOrWhiteSpace(hostLegacyContext.CacheHost) && hostLegacyContext.CacheLegacyPort != 0)
+            {
+                var factory = new Factory();
+                if (factory.Connect(string.Format(CultureInfo.InvariantCulture, LegacyInfrastructure.Resources.Constants.CacheLegacyConnectionString, hostLegacyContext.CacheHost, hostLegacyContext.CacheLegacyPort)))
+                {
+                    WriteConnectionInfoToModuleContext(hostContext, factory, hostLegacyContext.CacheHost, hostLegacyContext.CacheLegacyPort, hostLegacyContext.CacheHost);
+                }
+            }
         }
 
         /// <summary>
