@@ -1656,7 +1656,7 @@ public class LoginViewModel : ViewModelBase
             return true;
         }
 
-        if (cacheEnvCheckState != CacheEnvironmentResult.NotCorrectDb)
+        if (cacheEnvCheckState != CacheEnvironmentResult.LaterClientVersion)
         {
             return false;
         }

@@ -53,6 +53,7 @@
  *   Extras.Chat.GetNumberOfUnreadMessages(JId)               pieces  "0", "", count
  *   SYS.STRG.ManagerIntern.isEntwicklungsstand(), .isTestmachine(), .isReleaseCandiate()  raw "1"/"0"
  *   SYS.STRG.ManagerIntern.HotfixAusgabe()                   raw     JSON list of hot fixes
+ *   SYS.STRG.ManagerIntern.ApplyOnlinePatch(JId, patch)      common  the server's patch version becomes patch
  *   Allgemein.Ausgabe.duplexPAR(section, group, name)        raw     parameter value
  *   OM.Manager.GetEmailInfo(key, id), .PutEmailInfo(key, id, text)  raw
  * Classes for "new": SYS.START.RenbeviaStart (IsArchivLizenz), Auswertungen.OfficeManagerWebDav
@@ -152,6 +153,12 @@ namespace LegacyServer
                 ["Allgemein.Ausgabe.duplexPAR"] = (s, a) => this.store.System.Parameters.TryGetValue(Arg(a, 0) + "," + Arg(a, 1) + "," + Arg(a, 2), out var value) ? value : string.Empty,
                 ["OM.Manager.GetEmailInfo"] = (s, a) => this.store.EmailInfo.TryGetValue(Arg(a, 0) + "|" + Arg(a, 1), out var text) ? text : string.Empty,
                 ["OM.Manager.PutEmailInfo"] = this.PutEmailInfo,
+                ["SYS.STRG.ManagerIntern.ApplyOnlinePatch"] = (s, a) => this.WithSession(a, true, x =>
+                {
+                    this.store.System.Parameters["CTRL,VERSION,PatchVersion"] = Arg(a, 1);
+                    this.store.SaveSystem();
+                    return Common(0, string.Empty, 0);
+                }),
             };
         }
 

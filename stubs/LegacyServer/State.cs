@@ -237,6 +237,11 @@ namespace LegacyServer
             this.Save("emailinfo.json", this.EmailInfo);
         }
 
+        public void SaveSystem()
+        {
+            this.Save("system.json", this.System);
+        }
+
         private T Load<T>(string fileName, Func<T> createDefault)
         {
             string path = Path.Combine(this.dataDirectory, fileName);

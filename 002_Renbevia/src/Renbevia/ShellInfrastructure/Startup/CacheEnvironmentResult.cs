@@ -6,7 +6,6 @@ namespace Renbevia.ShellInfrastructure
     public enum CacheEnvironmentResult
     {
         Passed,
-        NotCorrectDb,
         CacheError,
         EnvironmentFailed,
         Cancelled,
