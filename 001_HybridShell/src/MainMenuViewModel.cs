@@ -1366,7 +1366,7 @@ namespace HybridShell
             {
                 return ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(this);
             }
-            catch (InvalidOperationException)
+            catch (System.Collections.Generic.KeyNotFoundException)
             {
                 ClientServiceManager.Current.GetService<ILoggingService>().Log("Fetching of ModuleContext failed. Using fallback method");
                 return ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(Application.Current);

@@ -11,7 +11,7 @@ namespace Renbevia.Core
         {
             if (!this.TryGetModuleContext(viewModel, out var moduleContext))
             {
-                throw new InvalidOperationException("Für " + (viewModel?.GetType().FullName ?? "null") + " ist kein Modulkontext registriert.");
+                throw new System.Collections.Generic.KeyNotFoundException("Für " + (viewModel?.GetType().FullName ?? "null") + " ist kein Modulkontext registriert.");
             }
 
             return moduleContext;
