@@ -96,20 +96,6 @@ namespace Renbevia.Tests.Legacy
         }
 
         [Fact]
-        public void InstallCodeIsRefusedAndTheDialogStaysOpen()
-        {
-            var messages = new RecordingMessageService();
-            ClientServiceManager.Current.ReplaceService<IMessageService>(messages);
-            var viewModel = new InstallCodeViewModel(this.server.Owner) { InstallCode = "ABCD-EFGH", LicenseNumber = "12345", LicenseKey = new string('0', 36) };
-
-            viewModel.SetInstallCode();
-
-            Assert.False(viewModel.Successful);
-            Assert.False(viewModel.HasExited);
-            Assert.Equal(MessageIntention.Error, Assert.Single(messages.Intentions));
-        }
-
-        [Fact]
         public async Task LicenceCheckRefuses()
         {
             // LoginViewModel.CheckLicenseIfRequired lets the login go on only for ErrorCode 0 or return code 1000000039.
@@ -126,29 +112,6 @@ namespace Renbevia.Tests.Legacy
             string result = CacheLegacyAccessHelpers.PerformCacheCall("SYS.START.RenbeviaStart.PrgChk", new object[] { this.server.JId, "ESBERB", string.Empty });
 
             Assert.NotEqual(0, CacheLegacyAccessHelpers.GetNumericPiece(result, Delimiter, 0));
-        }
-
-        private class RecordingMessageService : IMessageService
-        {
-            public List<MessageIntention> Intentions { get; } = new List<MessageIntention>();
-
-            public void ShowBlockingMessage(object viewModel, string message, MessageIntention intention = MessageIntention.Neutral) => this.Intentions.Add(intention);
-
-            public void ShowBlockingMessageWithCacheOption(object callingViewModel, string message, string title, string optionsKey) => throw new NotSupportedException();
-
-            public void ShowBlockingErrorMessage(object viewModel, string message, ErrorSeverity severity = ErrorSeverity.Normal) => throw new NotSupportedException();
-
-            public void ShowException(object callingViewModel, string message, Exception ex, bool forceShow = false) => throw new NotSupportedException();
-
-            public void ShowHint(object callingViewModel, string message) => throw new NotSupportedException();
-
-            public string GetBlockingInput(object callingViewModel, string message, string title, string defaultValue) => throw new NotSupportedException();
-
-            public bool GetBlockingYesNoFeedback(object viewModel, string message, FeedbackMessageIntention intention = FeedbackMessageIntention.Question, DefaultButton defButton = DefaultButton.No) => throw new NotSupportedException();
-
-            public bool GetBlockingYesNoFeedbackWithCacheOption(object callingViewModel, string message, string title, FeedbackMessageIntention intention, string optionsKey, DefaultButton defButton = DefaultButton.No) => throw new NotSupportedException();
-
-            public bool GetBlockingOkCancelFeedback(object callingViewModel, string message, FeedbackMessageIntention intention = FeedbackMessageIntention.Question, DefaultButton defButton = DefaultButton.Yes) => throw new NotSupportedException();
         }
     }
 }

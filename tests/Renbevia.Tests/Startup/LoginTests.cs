@@ -136,7 +136,7 @@ namespace Renbevia.Tests.Startup
         [Fact]
         public void PasswordAboutToExpireOffersTheChangeUnderThePolicyAndAcceptsOnlyTwoEqualValidNewPasswords()
         {
-            this.login.AddLocalService<IMessageService>(new ConsentingMessageService());
+            this.login.AddLocalService<IMessageService>(new TestMessageService { Consents = true });
             this.login.Username = "Benutzer";
             this.login.Password = "Benutzer123";
             var answer = ParseCommonResult("{\"ErrorCode\":0,\"ErrorText\":\"\",\"ReturnCode\":1000100032}");
@@ -218,38 +218,6 @@ namespace Renbevia.Tests.Startup
         {
             var result = CacheLegacyAccessHelpers.PerformCacheCommonResultCall(UserNameRoutine, jId);
             return result.ErrorCode == 0 ? (string)((dynamic)result).USERNAME : null;
-        }
-
-        /// <summary>Records nothing and answers every question with yes.</summary>
-        private sealed class ConsentingMessageService : IMessageService
-        {
-            public void ShowBlockingMessage(object viewModel, string message, MessageIntention intention = MessageIntention.Neutral)
-            {
-            }
-
-            public void ShowBlockingMessageWithCacheOption(object callingViewModel, string message, string title, string optionsKey)
-            {
-            }
-
-            public void ShowBlockingErrorMessage(object viewModel, string message, ErrorSeverity severity = ErrorSeverity.Normal)
-            {
-            }
-
-            public void ShowException(object callingViewModel, string message, Exception ex, bool forceShow = false)
-            {
-            }
-
-            public void ShowHint(object callingViewModel, string message)
-            {
-            }
-
-            public string GetBlockingInput(object callingViewModel, string message, string title, string defaultValue) => defaultValue;
-
-            public bool GetBlockingYesNoFeedback(object viewModel, string message, FeedbackMessageIntention intention = FeedbackMessageIntention.Question, DefaultButton defButton = DefaultButton.No) => true;
-
-            public bool GetBlockingYesNoFeedbackWithCacheOption(object callingViewModel, string message, string title, FeedbackMessageIntention intention, string optionsKey, DefaultButton defButton = DefaultButton.No) => true;
-
-            public bool GetBlockingOkCancelFeedback(object callingViewModel, string message, FeedbackMessageIntention intention = FeedbackMessageIntention.Question, DefaultButton defButton = DefaultButton.Yes) => true;
         }
     }
 }
