@@ -27,5 +27,8 @@ namespace Renbevia.ShellInfrastructure
 
         /// <summary>Shows or hides the pilot modules as the feature toggle of the pilot says.</summary>
         void UpdatePilotModules(object callingViewModel);
+
+        /// <summary>Activates the beta modules and feature toggles of an activation code; the number activated.</summary>
+        int SetActivationCode(object callingViewModel, string activationCode);
     }
 }
