@@ -4,7 +4,8 @@
  * and menu view models restore their saved state, so both DataContexts must already hold a
  * ToolBoxViewModel and a MainMenuViewModel. Pressing the left mouse button in MenuTree records a
  * start point and an element. The next qualifying mouse move uses them and then clears them, so
- * one press starts at most one drag.
+ * one press starts at most one drag. Where the menu expands on mouse-over, it opens when the mouse
+ * enters the categories and closes, unless pinned, when the mouse leaves the menu.
  */
 using System;
 using System.ComponentModel;
@@ -307,6 +308,24 @@ namespace HybridShell
             }
         }
         #endregion
+
+        private void MainCategories_MouseEnter(object sender, MouseEventArgs e)
+        {
+            var viewModel = (MainMenuViewModel)DataContext;
+            if (viewModel.ExpandsOnMouseOver && viewModel.ExpandCommand.CanExecute(null))
+            {
+                viewModel.ExpandCommand.Execute(null);
+            }
+        }
+
+        private void Menu_MouseLeave(object sender, MouseEventArgs e)
+        {
+            var viewModel = (MainMenuViewModel)DataContext;
+            if (viewModel.ExpandsOnMouseOver && viewModel.CollapseCommand.CanExecute(null))
+            {
+                viewModel.CollapseCommand.Execute(null);
+            }
+        }
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
