@@ -13,15 +13,14 @@ using Renbevia.Win32;
 namespace Renbevia.Core
 {
     /// <summary>
-    /// Helpers of the framework. The machine roles (developer, testing, SimServ, home office) and
-    /// the Grpc server switch are Winner values of the machine or user ("1", or the developer level).
+    /// Helpers of the framework. The testing-machine role and the Grpc server switch are Winner values
+    /// of the machine or user ("1"). The roles of the maker's own systems (developer machine, SimServ,
+    /// home office) open beta modules without their activation, so no setting turns them on: no
+    /// machine counts as one of them here.
     /// </summary>
     public static class Helpers
     {
-        private const string DeveloperMachineSetting = "DeveloperMachine";
         private const string TestingMachineSetting = "TestingMachine";
-        private const string SimServSetting = "SimServ";
-        private const string HomeSetting = "Home";
         private const string GrpcServerSetting = "GrpcServer";
         private const string SignatureSubjectName = "Renbevia";
 
@@ -35,8 +34,7 @@ namespace Renbevia.Core
         /// </summary>
         public static bool IsDeveloperMachine(int level = 1)
         {
-            return int.TryParse(ReadSetting(DeveloperMachineSetting), NumberStyles.Integer, CultureInfo.InvariantCulture, out var machineLevel)
-                   && machineLevel >= Math.Max(level, 1);
+            return false;
         }
 
         public static bool IsTestingMachine()
@@ -46,12 +44,12 @@ namespace Renbevia.Core
 
         public static bool IsSimServ()
         {
-            return IsSettingOn(SimServSetting);
+            return false;
         }
 
         public static bool IsHome()
         {
-            return IsSettingOn(HomeSetting);
+            return false;
         }
 
         /// <summary>
