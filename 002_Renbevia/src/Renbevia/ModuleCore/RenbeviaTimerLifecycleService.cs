@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Windows;
 using Renbevia.Core;
 using Renbevia.LegacyInfrastructure;
@@ -18,11 +17,8 @@ namespace Renbevia.ModuleCore
         /// </summary>
         public static bool IsTicking(IModuleLifecycleInfo module)
         {
-            ILegacyContext legacyContext = ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(Application.Current).LegacyContext;
-            dynamic cacheFactory = legacyContext.CacheFactory;
-            string result = cacheFactory.CallRoutine(CheckIfTimerTickingRoutine, legacyContext.JId);
-            long.TryParse((result ?? string.Empty).Split('\u0016')[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out long ticking);
-            return ticking != 0;
+            var jId = ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(Application.Current).LegacyContext.JId;
+            return CacheLegacyAccessHelpers.GetNumericPiece(CacheLegacyAccessHelpers.PerformCacheCall(CheckIfTimerTickingRoutine, jId), '\u0016', 0) != 0;
         }
     }
 }
