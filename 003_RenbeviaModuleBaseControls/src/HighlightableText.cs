@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 
@@ -49,6 +51,18 @@ namespace Renbevia.ModuleBase.Controls
         {
             get { return (TextDecorationCollection)GetValue(TextDecorationsProperty); }
             set { SetValue(TextDecorationsProperty, value); }
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            // the range in HighlightBrush, behind the template's text
+            string text = Text ?? string.Empty;
+            int length = Math.Min(HighlightLength, text.Length - HighlightStart);
+            if (HighlightStart < 0 || length <= 0)
+                return;
+            var formattedText = new FormattedText(text, CultureInfo.CurrentCulture, FlowDirection,
+                new Typeface(FontFamily, FontStyle, FontWeight, FontStretch), FontSize, Foreground, VisualTreeHelper.GetDpi(this).PixelsPerDip);
+            drawingContext.DrawGeometry(HighlightBrush, null, formattedText.BuildHighlightGeometry(new Point(0, 0), HighlightStart, length));
         }
 
         private static Brush AdjustBrushOpacity(Brush brush)
