@@ -29,6 +29,10 @@ public partial class HybridShellMainView : Window
     public HybridShellMainView()
     {
         this.InitializeComponent();
+        // The window shows its data context as view model, so the view model finds its window (placement
+        // of the window). Registered without the tag, which would make the window the top-most tagged
+        // view of the module views it hosts.
+        this.DataContextChanged += (sender, e) => MvvmHelperService.RegisterViewModelForOtherWindow(this, this);
         ClientServiceManager.Current.GetService<IHubWindowManager>().RegisterHubWindow(ShellInfrastructureConstants.MainHubId, (Window) this);
     }
 
