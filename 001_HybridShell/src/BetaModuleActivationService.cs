@@ -134,6 +134,7 @@ namespace HybridShell
             var featureToggles = GetFeatureTogglesFromEncryptedString(activationCode).Where(x => x.Key != null);
             if (featureToggles.Any())
             {
+                ClientServiceManager.Current.GetService<IFeatureToggleService>().AddActivationCode(callingViewModel, activationCode);
                 return ActivateFeatureToggles(callingViewModel, featureToggles);
             }
             var multipleBeatModuleData =
@@ -156,6 +157,7 @@ namespace HybridShell
                 }
                 if (betaModuleData.FeatureToggles != null && betaModuleData.FeatureToggles.Any())
                 {
+                    ClientServiceManager.Current.GetService<IFeatureToggleService>().AddActivationCode(callingViewModel, activationCode);
                     ActivateFeatureToggles(callingViewModel, betaModuleData.FeatureToggles);
                 }
                 var moduleActivationFeedback = string.Format(ShellTexts.ActivationKeyAddedText,

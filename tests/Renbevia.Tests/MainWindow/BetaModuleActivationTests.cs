@@ -12,8 +12,8 @@ namespace Renbevia.Tests.MainWindow
 {
     /// <summary>
     /// Activation codes of BetaModuleActivationService. The program holds no activation key (a placeholder), so no
-    /// code decrypts: a code is refused, and no stored entry stays valid. In the collection of the legacy server tests,
-    /// which replace the same services.
+    /// code decrypts: a code is refused, no stored entry stays valid, and no feature toggle is on. In the collection of
+    /// the legacy server tests, which replace the same services.
     /// </summary>
     [Collection(LegacyServerCollection.Name)]
     public sealed class BetaModuleActivationTests : IDisposable
@@ -23,6 +23,7 @@ namespace Renbevia.Tests.MainWindow
         // Base64 of more than one RSA block, so that only the key can refuse it.
         private static readonly string Code = Convert.ToBase64String(Enumerable.Range(0, 400).Select(x => (byte)x).ToArray());
 
+        private readonly string settingsFolder = Path.Combine(Path.GetTempPath(), "RenbeviaBetaModules" + Guid.NewGuid().ToString("N"));
         private readonly TestMessageService messages = new TestMessageService();
         private readonly EventAggregatorService eventAggregator = new EventAggregatorService(false);
         private readonly bool createdFolder = !Directory.Exists(Path.GetDirectoryName(ActivationFile));
@@ -32,11 +33,18 @@ namespace Renbevia.Tests.MainWindow
         {
             ClientServiceManager.Current.ReplaceService<IMessageService>(this.messages);
             ClientServiceManager.Current.ReplaceService<IEventAggregatorService>(this.eventAggregator);
+            ClientServiceManager.Current.ReplaceService<IUserSettingsService>(new UserSettingsService(this.settingsFolder));
+            ClientServiceManager.Current.ReplaceService<IFeatureToggleService>(new FeatureToggleService());
             Directory.CreateDirectory(Path.GetDirectoryName(ActivationFile));
         }
 
         public void Dispose()
         {
+            if (Directory.Exists(this.settingsFolder))
+            {
+                Directory.Delete(this.settingsFolder, true);
+            }
+
             if (this.previousEntries != null)
             {
                 File.WriteAllLines(ActivationFile, this.previousEntries);
@@ -74,6 +82,25 @@ namespace Renbevia.Tests.MainWindow
 
             Assert.Empty(File.ReadAllLines(ActivationFile));
             Assert.False(service.IsBetaModuleEnabled((long)Renbevia.ModuleCore.UniqueStartupId.NewMRX));
+        }
+
+        [Fact]
+        public void PilotToggleWrittenIntoTheSettingsLeavesThePilotModulesHidden()
+        {
+            Directory.CreateDirectory(this.settingsFolder);
+            File.WriteAllText(Path.Combine(this.settingsFolder, "HybridShell.json"), "{ \"ActiveFeatureToggles\": [ \"PILOT/WJALT\" ] }");
+            var service = new BetaModuleActivationService();
+            ClientServiceManager.Current.ReplaceService<IBetaModuleActivationService>(service);
+            var shown = new List<ChangeMainMenuItemIsVisible>();
+            using (this.eventAggregator.WhenChanged<ChangeMainMenuItemIsVisible>().Subscribe(shown.Add))
+            {
+                service.UpdatePilotModules(null);
+            }
+
+            Assert.Equal(2, shown.Count);
+            Assert.All(shown, x => Assert.False(x.IsVisible));
+            Assert.False(service.IsBetaModuleEnabled((long)Renbevia.ModuleCore.UniqueStartupId.NewMRX));
+            Assert.False(service.IsBetaModuleEnabled((long)Renbevia.ModuleCore.UniqueStartupId.NewCommonData));
         }
     }
 }

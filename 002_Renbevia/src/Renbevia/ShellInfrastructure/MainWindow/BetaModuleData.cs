@@ -30,5 +30,11 @@ namespace Renbevia.ShellInfrastructure
 
         /// <summary>Activates the beta modules and feature toggles of an activation code; the number activated.</summary>
         int SetActivationCode(object callingViewModel, string activationCode);
+
+        /// <summary>The beta modules of an activation code that decrypts with the program's key; none otherwise.</summary>
+        List<BetaModuleData> GetBetaModuleDataFromEncryptedString(string line);
+
+        /// <summary>The feature toggles of an activation code that decrypts with the program's key; none otherwise.</summary>
+        List<FeatureToggleData> GetFeatureTogglesFromEncryptedString(string line);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Renbevia.Core;
 
 namespace Renbevia.ShellInfrastructure
@@ -17,19 +18,24 @@ namespace Renbevia.ShellInfrastructure
         bool IsFeatureToggleActive(object callingViewModel, string key);
 
         void SetFeatureToggle(object callingViewModel, string key, bool isActive);
+
+        /// <summary>Keeps an activation code that switches feature toggles on.</summary>
+        void AddActivationCode(object callingViewModel, string activationCode);
     }
 
     /// <summary>
-    /// Keeps the active feature toggles in the user settings.
+    /// Keeps the active feature toggles in the user settings. A toggle counts as on only where one of the activation codes
+    /// kept beside them names it and decrypts with the program's key (<see cref="IBetaModuleActivationService"/>).
     /// </summary>
     public class FeatureToggleService : IFeatureToggleService
     {
         private const string SettingsKey = "ActiveFeatureToggles";
+        private const string ActivationCodesKey = "FeatureToggleActivationCodes";
         private const string SettingsContext = "HybridShell";
 
         public bool IsFeatureToggleActive(object callingViewModel, string key)
         {
-            return GetActiveToggles(callingViewModel).Contains(key);
+            return GetActiveToggles(callingViewModel).Contains(key) && GetActivatedToggles(callingViewModel).Any(x => x.Key == key);
         }
 
         public void SetFeatureToggle(object callingViewModel, string key, bool isActive)
@@ -44,9 +50,31 @@ namespace Renbevia.ShellInfrastructure
             ClientServiceManager.Current.GetService<IUserSettingsService>().SetUserSettings(callingViewModel, SettingsKey, activeToggles, SettingsContext);
         }
 
+        public void AddActivationCode(object callingViewModel, string activationCode)
+        {
+            var activationCodes = GetActivationCodes(callingViewModel);
+            if (!activationCodes.Contains(activationCode))
+            {
+                activationCodes.Add(activationCode);
+                ClientServiceManager.Current.GetService<IUserSettingsService>().SetUserSettings(callingViewModel, ActivationCodesKey, activationCodes, SettingsContext);
+            }
+        }
+
         private static List<string> GetActiveToggles(object callingViewModel)
         {
             return ClientServiceManager.Current.GetService<IUserSettingsService>().GetUserSettings<List<string>>(callingViewModel, SettingsKey, SettingsContext) ?? new List<string>();
+        }
+
+        private static List<string> GetActivationCodes(object callingViewModel)
+        {
+            return ClientServiceManager.Current.GetService<IUserSettingsService>().GetUserSettings<List<string>>(callingViewModel, ActivationCodesKey, SettingsContext) ?? new List<string>();
+        }
+
+        private static IEnumerable<FeatureToggleData> GetActivatedToggles(object callingViewModel)
+        {
+            var activationService = ClientServiceManager.Current.GetService<IBetaModuleActivationService>();
+            return GetActivationCodes(callingViewModel).SelectMany(code => activationService.GetFeatureTogglesFromEncryptedString(code)
+                .Concat(activationService.GetBetaModuleDataFromEncryptedString(code).Where(x => x.FeatureToggles != null).SelectMany(x => x.FeatureToggles)));
         }
     }
 }
