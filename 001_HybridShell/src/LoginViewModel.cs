@@ -1296,6 +1296,8 @@ public class LoginViewModel : ViewModelBase
                 return;
             }
 
+            jId = moduleContext.LegacyContext.JId; // On a first start the context has its JId from the connection only.
+
             //Check if cache environment is set - now the connection is open as CCDB is needed to check the environment
             var cacheEnvSuccess = await this.CheckCacheEnvironment(jId);
             if (!(cacheEnvSuccess &&

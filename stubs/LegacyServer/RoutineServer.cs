@@ -13,8 +13,9 @@
  *   {"op":"disconnect"}                                -> no answer, the server closes the connection
  *   any failure (unknown routine/class/method, no connect yet) -> {"ok":false,"error":"text"}
  * Arguments are strings; a missing argument reads as "". A connection gets a process id (JId) at
- * "connect"; a user logs in on a JId. A JId stays known after its connection ends, as a server process
- * id does (a login left on it is a stale login, seen by the next login of that user).
+ * "connect"; a user logs in on a JId. A JId stays known after its connection ends and after a logout, as a
+ * server process id does: a client carries on under it over its next connections (a login left on it is
+ * a stale login, seen by the next login of that user).
  *
  * Result forms (see the routine table below):
  *   pieces  "ERC\u0016ERX\u0016piece2\u0016..." - ERC 0 = success, ERX the error text; an unknown JId
@@ -29,7 +30,8 @@
  *   S.GetWebServicePort()                       raw     HTTP port of the SOAP services and downloads
  *   S.CheckCacheSystem()                        common
  *   S.GetCacheSystemParameters(JId)             common  CacheVersion, LIZENZNAME, LIZENZNUMMER (both empty:
- *                                                       no licence here), NUMBEROFMODALWINDOWS, VSSB
+ *                                                       no licence here), NUMBEROFMODALWINDOWS, VSSB; for any
+ *                                                       JId, as CheckCacheSystem answers before a login
  *   S.CheckSSO(JId, requestHash)                common  SSO "1"/"0", TOKEN
  *   S.LoginUser(JId, user, password, "", sid)   common  ReturnCode 0, 1000000015, 1000000030, 1000000061,
  *   S.LoginUserViaSso(JId, hash)                        1000000063 (+SIGNEDINJID), 1000100029..32
@@ -53,7 +55,9 @@
  *   Extras.Chat.GetNumberOfUnreadMessages(JId)               pieces  "0", "", count
  *   SYS.STRG.ManagerIntern.isEntwicklungsstand(), .isTestmachine(), .isReleaseCandiate()  raw "1"/"0"
  *   SYS.STRG.ManagerIntern.HotfixAusgabe()                   raw     JSON list of hot fixes
- *   SYS.STRG.ManagerIntern.ApplyOnlinePatch(JId, patch)      common  the server's patch version becomes patch
+ *   SYS.STRG.ManagerIntern.ApplyOnlinePatch(JId, patch)      common  the server's patch version becomes patch, its
+ *                                                       database version the release of the patch file that names
+ *                                                       it (files/CurrentRenbeviaUpdate/Patches/ServerPatch<release>.txt)
  *   Allgemein.Ausgabe.duplexPAR(section, group, name)        raw     parameter value
  *   OM.Manager.GetEmailInfo(key, id), .PutEmailInfo(key, id, text)  raw
  * Classes for "new": SYS.START.RenbeviaStart (IsArchivLizenz), Auswertungen.OfficeManagerWebDav
@@ -77,8 +81,6 @@ namespace LegacyServer
     internal class Session
     {
         public string JId;
-
-        public bool Connected = true;
 
         public User User;
 
@@ -156,6 +158,15 @@ namespace LegacyServer
                 ["SYS.STRG.ManagerIntern.ApplyOnlinePatch"] = (s, a) => this.WithSession(a, true, x =>
                 {
                     this.store.System.Parameters["CTRL,VERSION,PatchVersion"] = Arg(a, 1);
+                    string patches = Path.Combine(this.store.FilesDirectory, "CurrentRenbeviaUpdate", "Patches");
+                    string patchFile = Directory.Exists(patches)
+                        ? Directory.GetFiles(patches, "ServerPatch*.txt").FirstOrDefault(f => File.ReadAllText(f).Trim() == Arg(a, 1))
+                        : null;
+                    if (patchFile != null)
+                    {
+                        this.store.System.Parameters["CTRL,VERSION,DbVersion"] = Path.GetFileNameWithoutExtension(patchFile).Substring("ServerPatch".Length);
+                    }
+
                     this.store.SaveSystem();
                     return Common(0, string.Empty, 0);
                 }),
@@ -227,16 +238,6 @@ namespace LegacyServer
             }
             catch (Exception ex) when (ex is IOException || ex is JsonException || ex is ObjectDisposedException)
             {
-            }
-            finally
-            {
-                lock (this.store.Sync)
-                {
-                    if (session != null)
-                    {
-                        session.Connected = false;
-                    }
-                }
             }
         }
 
@@ -319,12 +320,12 @@ namespace LegacyServer
         {
             // The stand-in holds no licence: licensee name and number stay empty.
             var system = this.store.System;
-            return this.WithSession(a, false, x => Common(0, string.Empty, 0,
+            return Common(0, string.Empty, 0,
                 "CacheVersion", system.CacheVersion,
                 "LIZENZNAME", string.Empty,
                 "LIZENZNUMMER", string.Empty,
                 "NUMBEROFMODALWINDOWS", system.NumberOfModalWindows.ToString(CultureInfo.InvariantCulture),
-                "VSSB", Flag(system.Vssb)));
+                "VSSB", Flag(system.Vssb));
         }
 
         /// <summary>CheckSSO(JId, MD5(sid + secret + JId)): SSO "1" and a one-time TOKEN for the user with that sid.</summary>
@@ -438,10 +439,6 @@ namespace LegacyServer
         {
             session.User = null;
             session.Sid = null;
-            if (!session.Connected)
-            {
-                this.sessions.Remove(session.JId);
-            }
         }
 
         /// <summary>ChangePassword(JId, user, oldPassword, newPassword); no login needed (expired passwords).</summary>

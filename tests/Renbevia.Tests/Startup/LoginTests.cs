@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Resources;
+using System.Threading.Tasks;
 using HybridShell;
 using Newtonsoft.Json.Linq;
 using Renbevia.Core;
 using Renbevia.LegacyInfrastructure;
+using Renbevia.ShellInfrastructure;
 using Renbevia.Tests.Legacy;
 using Renbevia.Tests.MainWindow;
 using Renbevia.Win32;
@@ -51,6 +53,8 @@ namespace Renbevia.Tests.Startup
 
         public void Dispose()
         {
+            // The fixture's connection carries the logouts and the calls of the other tests again.
+            this.server.LegacyContext.CacheFactory = this.server.LegacyContext.CacheFactory;
             foreach (var owner in this.owners)
             {
                 var jId = ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(owner).LegacyContext.JId;
@@ -62,8 +66,6 @@ namespace Renbevia.Tests.Startup
                 ConnectionManager.DestroyTemporaryConnection(owner);
             }
 
-            // The fixture's connection carries the calls of the other tests again.
-            this.server.LegacyContext.CacheFactory = this.server.LegacyContext.CacheFactory;
             if (Directory.Exists(this.settingsFolder))
             {
                 Directory.Delete(this.settingsFolder, true);
@@ -155,6 +157,31 @@ namespace Renbevia.Tests.Startup
         }
 
         [Fact]
+        public async Task FreshContextKeepsItsJIdOnTheLoginConnectionAndStopsAtTheRefusedInstallCode()
+        {
+            // The start's temporary connection (the constructor's), then LoginAsync's steps but for the SOAP test and the
+            // hot-fix offer of the environment check, which need WPF.
+            var installCodeDialog = new InstallCodeDialog();
+            this.login.AddLocalService<ISetInstallCodeService>(installCodeDialog);
+            this.login.Username = "Administrator";
+            this.login.Password = "Admin123";
+            var jId = this.loginContext.JId;
+            var moduleContext = ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(this.login);
+            ConnectionManager.DestroyTemporaryConnection(this.login);
+            var connection = new ServerConnection("Testserver", new ServerInfo("127.0.0.1", this.server.Port), false);
+            Assert.True(ConnectionManager.CreateTemporaryConnection(this.login, connection, false));
+            ConnectionManager.DestroyTemporaryConnection(this.login);
+            StartupHelper.WriteConnectionInfoToModuleContext(moduleContext, ConnectionManager.EstablishCacheObjectConnection(connection), "127.0.0.1", this.server.Port, "Testserver");
+
+            Assert.Equal(jId, this.loginContext.JId);
+            Assert.Equal(CacheEnvironmentResult.Passed, await new UpdateService().CheckCacheEnvironmentAsync(this.login, this.loginContext.JId));
+            Assert.False(await (Task<bool>)Invoke(this.login, "HandleInstallationCodeAsync"));
+            Assert.Equal(1, installCodeDialog.Shown);
+            Assert.Empty(this.messages.Messages);
+            NetworkHelper.DisposeServerConnection(moduleContext);
+        }
+
+        [Fact]
         public void EditedSecondServerIsKeptForTheNextLogin()
         {
             var previous = RegistryAccess.GetCurrentUserStringValue("ChangedPrimaryServerConnectionString");
@@ -218,6 +245,18 @@ namespace Renbevia.Tests.Startup
         {
             var result = CacheLegacyAccessHelpers.PerformCacheCommonResultCall(UserNameRoutine, jId);
             return result.ErrorCode == 0 ? (string)((dynamic)result).USERNAME : null;
+        }
+
+        /// <summary>The install-code dialog, closed without a code.</summary>
+        private sealed class InstallCodeDialog : ISetInstallCodeService
+        {
+            public int Shown { get; private set; }
+
+            public bool SetInstallCode(object viewModel)
+            {
+                this.Shown++;
+                return false;
+            }
         }
     }
 }

@@ -21,6 +21,7 @@ namespace Renbevia.Tests.Startup
     {
         private const string CachePathSetting = "CachePath";
         private const string DeactivateClientVersionCheckSetting = "DeactivateClientVersionCheck";
+        private const string UpdateBaseAddressSetting = "UpdateBaseAddress";
 
         private readonly LegacyServerFixture server;
         private readonly TestMessageService messages = new TestMessageService();
@@ -54,7 +55,12 @@ namespace Renbevia.Tests.Startup
             }
 
             RegistryAccess.RemoveWinnerValue(DeactivateClientVersionCheckSetting);
+            RegistryAccess.RemoveWinnerValue(UpdateBaseAddressSetting);
             Directory.Delete(this.cachePath, true);
+            if (Directory.Exists(this.PatchFolder))
+            {
+                Directory.Delete(this.PatchFolder, true);
+            }
         }
 
         [Fact]
@@ -96,11 +102,22 @@ namespace Renbevia.Tests.Startup
         }
 
         [Fact]
-        public async Task ServerRefusingItsSystemParametersIsACacheError()
+        public async Task ServerPatchOfTheClientsReleaseBringsTheDatabaseToItAndTheEnvironmentCheckPasses()
         {
-            var result = await new UpdateService().CheckCacheEnvironmentAsync(this.server.Owner, "0");
+            // The database is a release behind the client: the patch it had last belongs to the release before.
+            var required = ClientVersionInfoFactory.GetClientVersionInfoLocal().RequiredDbVersion;
+            Directory.CreateDirectory(this.PatchFolder);
+            File.WriteAllText(Path.Combine(this.PatchFolder, "ServerPatch" + (required - 1) + ".txt"), "1");
+            RegistryAccess.SetWinnerValue(UpdateBaseAddressSetting, "http://127.0.0.1:" + this.server.WebPort + "/");
+            var patchService = new PatchService();
+            await patchService.ApplyOnlinePatchAndCheckForDllPatchAsync(this.server.Owner, "1", false);
+            Assert.Equal(CacheEnvironmentResult.LaterClientVersion, await new UpdateService().CheckCacheEnvironmentAsync(this.server.Owner, this.server.JId));
 
-            Assert.Equal(CacheEnvironmentResult.CacheError, result);
+            File.WriteAllText(Path.Combine(this.PatchFolder, "ServerPatch" + this.localVersion + ".txt"), "2");
+            Assert.True(await patchService.IsNewPatchAvailableAsync(this.server.Owner));
+            await patchService.ApplyOnlinePatchAndCheckForDllPatchAsync(this.server.Owner, string.Empty, false);
+
+            Assert.Equal(CacheEnvironmentResult.Passed, await new UpdateService().CheckCacheEnvironmentAsync(this.server.Owner, this.server.JId));
             Assert.Single(this.messages.Messages);
         }
 
@@ -114,6 +131,8 @@ namespace Renbevia.Tests.Startup
             Assert.Equal(CacheEnvironmentResult.Passed, result);
             Assert.Empty(this.messages.Messages);
         }
+
+        private string PatchFolder => Path.Combine(this.server.DataDirectory, "files", "CurrentRenbeviaUpdate", "Patches");
 
         private void WriteVersionFile(string name, int clientVersion, int requiredDbVersion)
         {

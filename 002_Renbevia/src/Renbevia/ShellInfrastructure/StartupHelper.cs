@@ -75,7 +75,7 @@ namespace Renbevia.ShellInfrastructure
 
             if (!services.HasService<IEventAggregatorService>())
             {
-                services.AddService<IEventAggregatorService>(Helpers.IsGrpcServerEnabled() ? new EventAggregatorGrpcService() : new EventAggregatorService(true));
+                services.AddService<IEventAggregatorService>(Helpers.IsGrpcServerEnabled() ? new EventAggregatorGrpcService(true) : new EventAggregatorService(true));
             }
 
             if (!services.HasService<IModuleService>())
@@ -208,13 +208,13 @@ namespace Renbevia.ShellInfrastructure
 
         /// <summary>
         /// Takes the connection into the module context: from now on the server calls go to this server
-        /// under the JId it gave the connection.
+        /// under the context's JId, or the JId the server gave this connection when the context holds none.
         /// </summary>
         public static void WriteConnectionInfoToModuleContext(IModuleContext moduleContext, Factory cacheFactory, string host, ushort port, string connectionName)
         {
             var legacyContext = moduleContext.LegacyContext;
             legacyContext.CacheFactory = cacheFactory;
-            legacyContext.JId = CacheLegacyAccessHelpers.PerformCacheCall(GetJIdRoutine);
+            legacyContext.JId = legacyContext.JId ?? CacheLegacyAccessHelpers.PerformCacheCall(GetJIdRoutine);
             legacyContext.CacheHost = host;
             legacyContext.CacheLegacyPort = port;
             legacyContext.CacheWebServicePort = NetworkHelper.GetCacheWebServicePort(cacheFactory);
