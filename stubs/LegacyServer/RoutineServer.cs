@@ -43,7 +43,8 @@
  *   S.GetRenbeviaMenu(JId)                      pieces  "0" all, or "1", "", "0xHHHH#0xHHHH..." allowed modules
  *   S.GetCurrentGlobalMandatorInfo(JId)         pieces  [2] mandator [3] name [4] user [7] employee [8] timer
  *                                                       [9] employee choice [10] MID status [11] interval
- *   S.SetGlobalMandator(JId, number)            common  MANDATOR... details ("0" closes)
+ *   S.SetGlobalMandator(JId, number)            common  MANDATOR... details, address included ("0" closes)
+ *   S.GetMandatorData(JId, number)              common  the same details, the global mandator stays; no login needed
  *   S.CheckIfTimerTicking(JId)                  pieces  [0] ticking [1] warning
  *   S.GetAndUpdateSumOfVoucherTowardsAccountantOffice(JId, number)
  *                                               pieces  "-1" none, or "0", "", saldo, currency, S/H, partner
@@ -136,6 +137,7 @@ namespace LegacyServer
                 [StartClass + "GetRenbeviaMenu"] = this.GetRenbeviaMenu,
                 [StartClass + "GetCurrentGlobalMandatorInfo"] = this.GetCurrentGlobalMandatorInfo,
                 [StartClass + "SetGlobalMandator"] = this.SetGlobalMandator,
+                [StartClass + "GetMandatorData"] = (s, a) => this.WithSession(a, false, x => this.MandatorDetails(Arg(a, 1))),
                 [StartClass + "CheckIfTimerTicking"] = this.CheckIfTimerTicking,
                 [StartClass + "GetAndUpdateSumOfVoucherTowardsAccountantOffice"] = this.GetSumOfVoucherTowardsAccountantOffice,
 
@@ -533,24 +535,38 @@ namespace LegacyServer
                 }
 
                 var mandator = this.store.FindMandator(Arg(a, 1));
-                if (mandator == null)
+                if (mandator != null)
                 {
-                    return Common(1, "Der Mandant " + Arg(a, 1) + " ist nicht vorhanden.", 0);
+                    session.User.GlobalMandator = mandator.Number;
+                    this.store.SaveUsers();
                 }
 
-                session.User.GlobalMandator = mandator.Number;
-                this.store.SaveUsers();
-                return Common(0, string.Empty, 0,
-                    "MANDATORNUMBER", mandator.Number.ToString(CultureInfo.InvariantCulture),
-                    "MANDATORDESCRIPTION", mandator.Description,
-                    "MANDATORTYPDESCRIPTION", mandator.TypeDescription,
-                    "BUSINESSYEARSTARTMONTH", mandator.BusinessYearStartMonth.ToString(CultureInfo.InvariantCulture),
-                    "BUSINESSYEARENDMONTH", mandator.BusinessYearEndMonth.ToString(CultureInfo.InvariantCulture),
-                    "MAXPERSONALACCOUNTNUMBER", mandator.MaxPersonalAccountNumber.ToString(CultureInfo.InvariantCulture),
-                    "STANDARDCHARTOFACCOUNTS", mandator.StandardChartOfAccounts.ToString(CultureInfo.InvariantCulture),
-                    "BASECURRENCYCODE", mandator.BaseCurrencyCode,
-                    "ISWRITEPROTECTEDMANDATOR", Flag(mandator.IsWriteProtected));
+                return this.MandatorDetails(Arg(a, 1));
             });
+        }
+
+        /// <summary>The details of the mandator with the number (common form), or the error that there is none.</summary>
+        private string MandatorDetails(string number)
+        {
+            var mandator = this.store.FindMandator(number);
+            if (mandator == null)
+            {
+                return Common(1, "Der Mandant " + number + " ist nicht vorhanden.", 0);
+            }
+
+            return Common(0, string.Empty, 0,
+                "MANDATORNUMBER", mandator.Number.ToString(CultureInfo.InvariantCulture),
+                "MANDATORDESCRIPTION", mandator.Description,
+                "MANDATORTYPDESCRIPTION", mandator.TypeDescription,
+                "MANDATORSTREET", mandator.Street,
+                "MANDATORPOSTALCODE", mandator.PostalCode,
+                "MANDATORCITY", mandator.City,
+                "BUSINESSYEARSTARTMONTH", mandator.BusinessYearStartMonth.ToString(CultureInfo.InvariantCulture),
+                "BUSINESSYEARENDMONTH", mandator.BusinessYearEndMonth.ToString(CultureInfo.InvariantCulture),
+                "MAXPERSONALACCOUNTNUMBER", mandator.MaxPersonalAccountNumber.ToString(CultureInfo.InvariantCulture),
+                "STANDARDCHARTOFACCOUNTS", mandator.StandardChartOfAccounts.ToString(CultureInfo.InvariantCulture),
+                "BASECURRENCYCODE", mandator.BaseCurrencyCode,
+                "ISWRITEPROTECTEDMANDATOR", Flag(mandator.IsWriteProtected));
         }
 
         /// <summary>CheckIfTimerTicking(JId): "1␖warning" while the user's time recording runs, else "0␖".</summary>

@@ -117,6 +117,13 @@ namespace LegacyServer
 
         public string TypeDescription;
 
+        /// <summary>Address: street and house number, postal code, city.</summary>
+        public string Street;
+
+        public string PostalCode;
+
+        public string City;
+
         public int BusinessYearStartMonth = 1;
 
         public int BusinessYearEndMonth = 12;
@@ -295,6 +302,9 @@ namespace LegacyServer
                     Number = 10001,
                     Description = "Mustermann GmbH",
                     TypeDescription = "Kapitalgesellschaft",
+                    Street = "Musterstraße 1",
+                    PostalCode = "10115",
+                    City = "Berlin",
                     AccountantOffice = new AccountantOffice { PartnerCode = "K4711", OpenVouchers = new List<decimal> { 1190.00m, 238.00m, -500.00m } },
                 },
                 new Mandator
@@ -302,6 +312,9 @@ namespace LegacyServer
                     Number = 10002,
                     Description = "Beispiel & Söhne OHG",
                     TypeDescription = "Personengesellschaft",
+                    Street = "Beispielweg 12",
+                    PostalCode = "80331",
+                    City = "München",
                     BusinessYearStartMonth = 7,
                     BusinessYearEndMonth = 6,
                     StandardChartOfAccounts = 4,
@@ -311,6 +324,9 @@ namespace LegacyServer
                     Number = 10003,
                     Description = "Altbestand Muster e.K.",
                     TypeDescription = "Einzelunternehmen",
+                    Street = "Am Altmarkt 3",
+                    PostalCode = "01067",
+                    City = "Dresden",
                     IsWriteProtected = true,
                 },
             };

@@ -127,7 +127,8 @@ namespace Renbevia.Module.Dms
             var window = new Window
             {
                 Title = "Datei auswählen",
-                Content = new SelectFileDialogView { DataContext = viewModel, RequestExitViaBackButton = false },
+                // The view's heading is the module's name, which the office helper's paths put into its resources.
+                Content = new SelectFileDialogView { DataContext = viewModel, RequestExitViaBackButton = false, Resources = { ["ModuleFullName"] = "Dokumentenverwaltung" } },
                 Owner = MvvmHelperService.DetermineViewModelOwnerWindow(callingViewModel, true),
                 SizeToContent = SizeToContent.WidthAndHeight,
             };

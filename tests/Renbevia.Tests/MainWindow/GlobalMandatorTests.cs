@@ -65,12 +65,37 @@ namespace Renbevia.Tests.MainWindow
             var context = this.server.LegacyContext;
             Assert.Equal(10002, context.MandatorNumber);
             Assert.Equal("Beispiel & Söhne OHG", context.MandatorDescription);
+            Assert.Equal(new[] { "Beispielweg 12", "80331", "München" }, new[] { context.MandatorStreet, context.MandatorPostalCode, context.MandatorCity });
             Assert.Equal(7, context.BusinessYearStartMonth);
             Assert.Equal(new long[] { 10002 }, published);
-            string info = CacheLegacyAccessHelpers.PerformCacheCall("SYS.START.RenbeviaStart.GetCurrentGlobalMandatorInfo", this.server.JId);
-            Assert.Equal("10002", CacheLegacyAccessHelpers.GetPiece(info, Delimiter, 2));
+            Assert.Equal("10002", GlobalClientAtTheServer(this.server.JId));
             var recent = new MandatorQuickSelectProvider().GetRecentItems(this.server.Owner, "Mandator");
             Assert.Equal(new KeyValuePair<string, string>("10002", "Beispiel & Söhne OHG"), recent.First());
+        }
+
+        [Fact]
+        public void OfficeHelpersClientFillsItsContextWithoutLoginAndLeavesTheGlobalClient()
+        {
+            // ShowProperties of the office helper, on a connection of its own that has no login.
+            string globalClient = GlobalClientAtTheServer(this.server.JId);
+            var helperOwner = new object();
+            var context = new LegacyContext();
+            ClientServiceManager.Current.GetService<IModuleService>().RegisterViewModel(helperOwner, new ModuleContext("OfficeHelper", context));
+            Assert.True(ConnectionManager.CreateTemporaryConnection(helperOwner, new ServerConnection("Testserver", new ServerInfo("127.0.0.1", this.server.Port), false), false));
+            try
+            {
+                var uid = new LegacyHelperService().CreateUniqueIdForLegacyKey(10002, LegacyKeyKind.Mandator);
+                new MandatorChooserService().UpdateModuleContext(helperOwner, uid);
+            }
+            finally
+            {
+                ConnectionManager.DestroyTemporaryConnection(helperOwner);
+                this.server.LegacyContext.CacheFactory = this.server.LegacyContext.CacheFactory;
+            }
+
+            Assert.Equal("Beispiel & Söhne OHG", context.MandatorDescription);
+            Assert.Equal(7, context.BusinessYearStartMonth);
+            Assert.Equal(globalClient, GlobalClientAtTheServer(this.server.JId));
         }
 
         [Fact]
@@ -113,6 +138,12 @@ namespace Renbevia.Tests.MainWindow
             Assert.Equal(mandator, header.GlobalMandatorNumber);
             string expected = expectedSum.Length == 0 ? string.Empty : HybridShell.Resources.ShellTexts.VoucherTowardsAccountantOfficeText + " " + expectedSum;
             Assert.Equal(expected, header.GlobalMandatorSumOfVoucherTowardsAccountantOffice);
+        }
+
+        private static string GlobalClientAtTheServer(string jId)
+        {
+            string info = CacheLegacyAccessHelpers.PerformCacheCall("SYS.START.RenbeviaStart.GetCurrentGlobalMandatorInfo", jId);
+            return CacheLegacyAccessHelpers.GetPiece(info, Delimiter, 2);
         }
     }
 }

@@ -16,8 +16,17 @@ namespace Renbevia.Core
             return Encoding.UTF8.GetString(Convert.FromBase64String(base64Text));
         }
 
+        /// <summary>
+        /// Replaces the character at the index; where the index is outside the text (e.g. -1 of a search that found
+        /// nothing), the text stays.
+        /// </summary>
         public static string ReplaceAt(this string text, int index, char character)
         {
+            if (index < 0 || index >= text.Length)
+            {
+                return text;
+            }
+
             var characters = text.ToCharArray();
             characters[index] = character;
             return new string(characters);

@@ -64,7 +64,12 @@ namespace Renbevia.ModuleToModal
             }
             else if (this.HasWindowOwner && new WindowInteropHelper(window).Owner == IntPtr.Zero)
             {
-                window.Owner = MvvmHelperService.DetermineViewModelOwnerWindow(this.generatingViewModel ?? viewModel, true);
+                // The first window of a host process is its main window, the fallback owner: a window cannot own itself.
+                var owner = MvvmHelperService.DetermineViewModelOwnerWindow(this.generatingViewModel ?? viewModel, true);
+                if (owner != window)
+                {
+                    window.Owner = owner;
+                }
             }
 
             window.ShowInTaskbar = !this.HasWindowOwner;

@@ -136,13 +136,13 @@ namespace Renbevia.ShellInfrastructure
             }
 
             // A host process of the office helper names its server in the application's context; it is
-            // connected here, as the shell's login connects the shell.
+            // connected here, as the shell's login connects the shell (a port below 5535 is served at that port + 60000).
             var hostContext = isMainProcess || application == null ? null : moduleService.GetModuleContext(application);
             var hostLegacyContext = hostContext?.LegacyContext;
             if (hostLegacyContext != null && hostLegacyContext.CacheFactory == null && !string.IsNullOrWhiteSpace(hostLegacyContext.CacheHost) && hostLegacyContext.CacheLegacyPort != 0)
             {
                 var factory = new Factory();
-                if (factory.Connect(string.Format(CultureInfo.InvariantCulture, LegacyInfrastructure.Resources.Constants.CacheLegacyConnectionString, hostLegacyContext.CacheHost, hostLegacyContext.CacheLegacyPort)))
+                if (factory.Connect(string.Format(CultureInfo.InvariantCulture, LegacyInfrastructure.Resources.Constants.CacheLegacyConnectionString, hostLegacyContext.CacheHost, hostLegacyContext.CacheLegacyPort < 5535 ? hostLegacyContext.CacheLegacyPort + 60000 : hostLegacyContext.CacheLegacyPort)))
                 {
                     WriteConnectionInfoToModuleContext(hostContext, factory, hostLegacyContext.CacheHost, hostLegacyContext.CacheLegacyPort, hostLegacyContext.CacheHost);
                 }

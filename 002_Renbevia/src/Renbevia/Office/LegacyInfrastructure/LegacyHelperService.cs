@@ -40,14 +40,14 @@ namespace Renbevia.LegacyInfrastructure
     {
         /// <summary>
         /// Gives the view model's module context the mandator of the id (<see cref="ILegacyHelperService.CreateUniqueIdForLegacyKey"/>)
-        /// and fills its mandator fields.
+        /// and fills its mandator fields; needs no login and leaves the user's global mandator as it is.
         /// </summary>
         public static void UpdateModuleContext(this IMandatorChooserService mandatorChooserService, object viewModel, string uniqueMandatorId)
         {
             var mandatorNumber = long.Parse(uniqueMandatorId.Substring(uniqueMandatorId.IndexOf(LegacyHelperService.Separator) + 1));
             var moduleContext = ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(viewModel);
             moduleContext.LegacyContext.MandatorNumber = mandatorNumber;
-            mandatorChooserService.UpdateModuleContext(moduleContext);
+            mandatorChooserService.FillModuleContext(moduleContext);
         }
     }
 }

@@ -15,19 +15,38 @@ namespace Renbevia.ShellInfrastructure
         /// </summary>
         /// <exception cref="ShellException">The server does not know the mandator or the call failed.</exception>
         void UpdateModuleContext(IModuleContext moduleContext);
+
+        /// <summary>
+        /// Fills the context's mandator fields with the data of its mandator number; needs no login and leaves the
+        /// user's global mandator as it is.
+        /// </summary>
+        /// <exception cref="ShellException">The server does not know the mandator or the call failed.</exception>
+        void FillModuleContext(IModuleContext moduleContext);
     }
 
     public class MandatorChooserService : IMandatorChooserService
     {
         private const string SetGlobalMandatorRoutine = "SYS.START.RenbeviaStart.SetGlobalMandator";
 
+        private const string GetMandatorDataRoutine = "SYS.START.RenbeviaStart.GetMandatorData";
+
         public void UpdateModuleContext(IModuleContext moduleContext)
+        {
+            FillModuleContext(moduleContext, SetGlobalMandatorRoutine);
+        }
+
+        public void FillModuleContext(IModuleContext moduleContext)
+        {
+            FillModuleContext(moduleContext, GetMandatorDataRoutine);
+        }
+
+        private static void FillModuleContext(IModuleContext moduleContext, string routine)
         {
             var legacyContext = moduleContext.LegacyContext;
             CacheContainerBase result;
             try
             {
-                result = CacheLegacyAccessHelpers.PerformCacheCommonResultCall(SetGlobalMandatorRoutine, legacyContext.JId, legacyContext.MandatorNumber);
+                result = CacheLegacyAccessHelpers.PerformCacheCommonResultCall(routine, legacyContext.JId, legacyContext.MandatorNumber);
             }
             catch (CacheLegacyCallException exception)
             {
@@ -42,6 +61,9 @@ namespace Renbevia.ShellInfrastructure
             dynamic mandator = result;
             legacyContext.MandatorDescription = mandator.MANDATORDESCRIPTION;
             legacyContext.MandatorTypDescription = mandator.MANDATORTYPDESCRIPTION;
+            legacyContext.MandatorStreet = mandator.MANDATORSTREET;
+            legacyContext.MandatorPostalCode = mandator.MANDATORPOSTALCODE;
+            legacyContext.MandatorCity = mandator.MANDATORCITY;
             legacyContext.BusinessYearStartMonth = (int)ToNumber(mandator.BUSINESSYEARSTARTMONTH);
             legacyContext.BusinessYearEndMonth = (int)ToNumber(mandator.BUSINESSYEARENDMONTH);
             legacyContext.MaxPersonalAccountNumber = ToNumber(mandator.MAXPERSONALACCOUNTNUMBER);

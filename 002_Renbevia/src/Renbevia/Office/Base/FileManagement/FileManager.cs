@@ -961,6 +961,8 @@ namespace Renbevia.Office.Base.FileManagement
 
         public void WriteToLog(string message, string callerMemberName)
         {
+            // The host creates the helper before PrepareEnvironment registers the logging service.
+            ClientServiceManager.Current.TryGetService(out logService);
             logService?.Log(message, callerMemberName: callerMemberName);
         }
     }
