@@ -124,8 +124,10 @@ namespace SBWPF_START
                 return "Bitte geben Sie eine Mandantennummer ein.";
             }
 
+            // The shell's rule: a server port below 5535 is served at that port + 60000.
+            var port = this.CacheLegacyPort < 5535 ? this.CacheLegacyPort + 60000 : this.CacheLegacyPort;
             var factory = new Factory();
-            if (!factory.Connect(string.Format(CultureInfo.InvariantCulture, Constants.CacheLegacyConnectionString, this.CacheHost, this.CacheLegacyPort)))
+            if (!factory.Connect(string.Format(CultureInfo.InvariantCulture, Constants.CacheLegacyConnectionString, this.CacheHost, port)))
             {
                 return "Der Datenbankserver " + this.CacheHost + " ist nicht erreichbar.";
             }

@@ -182,6 +182,27 @@ namespace Renbevia.Tests.Startup
         }
 
         [Fact]
+        public void ContextConnectedBeforeToAnotherServerTakesTheJIdOfTheNewServerAndLogsInThere()
+        {
+            // The fixture's server has given out more JIds than the second server, which knows none of the contexts' JIds.
+            using (var second = new LegacyServerFixture())
+            {
+                var atSecond = new ServerConnection("Zweiter Server", new ServerInfo("127.0.0.1", second.Port), false);
+                var kept = this.ConnectAtTheFixtureAndDisconnect(new object());
+                StartupHelper.WriteConnectionInfoToModuleContext(kept, ConnectionManager.EstablishCacheObjectConnection(atSecond), "127.0.0.1", second.Port, "Zweiter Server");
+                Assert.Equal(0, this.LoginAt(kept.LegacyContext, "Benutzer", "Benutzer123", ThisClientSid).ErrorCode);
+                NetworkHelper.DisposeServerConnection(kept);
+
+                var owner = new object();
+                var temporary = this.ConnectAtTheFixtureAndDisconnect(owner);
+                Assert.True(ConnectionManager.CreateTemporaryConnection(owner, atSecond, false));
+                Assert.Equal(0, this.LoginAt(temporary.LegacyContext, "Benutzer", "Benutzer123", ThisClientSid).ErrorCode);
+                Assert.Equal("Administrator", this.UserNameAt(second.JId));
+                ConnectionManager.DestroyTemporaryConnection(owner);
+            }
+        }
+
+        [Fact]
         public void EditedSecondServerIsKeptForTheNextLogin()
         {
             var previous = RegistryAccess.GetCurrentUserStringValue("ChangedPrimaryServerConnectionString");
@@ -236,7 +257,16 @@ namespace Renbevia.Tests.Startup
             return context;
         }
 
-        private CacheContainerBase LoginAt(LegacyContext context, string user, string password, string sid)
+        private IModuleContext ConnectAtTheFixtureAndDisconnect(object owner)
+        {
+            var moduleContext = new ModuleContext("LoginTests", new LegacyContext());
+            ClientServiceManager.Current.GetService<IModuleService>().RegisterViewModel(owner, moduleContext);
+            Assert.True(ConnectionManager.CreateTemporaryConnection(owner, new ServerConnection("Testserver", new ServerInfo("127.0.0.1", this.server.Port), false), false));
+            ConnectionManager.DestroyTemporaryConnection(owner);
+            return moduleContext;
+        }
+
+        private CacheContainerBase LoginAt(ILegacyContext context, string user, string password, string sid)
         {
             return CacheLegacyAccessHelpers.PerformCacheCommonResultCall(LoginUserRoutine, context.JId, user, password, string.Empty, sid);
         }

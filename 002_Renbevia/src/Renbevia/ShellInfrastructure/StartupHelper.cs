@@ -208,13 +208,15 @@ namespace Renbevia.ShellInfrastructure
 
         /// <summary>
         /// Takes the connection into the module context: from now on the server calls go to this server
-        /// under the context's JId, or the JId the server gave this connection when the context holds none.
+        /// under the context's JId, or the JId the server gave this connection when the context holds none or was
+        /// last connected to another server (host or port differ).
         /// </summary>
         public static void WriteConnectionInfoToModuleContext(IModuleContext moduleContext, Factory cacheFactory, string host, ushort port, string connectionName)
         {
             var legacyContext = moduleContext.LegacyContext;
             legacyContext.CacheFactory = cacheFactory;
-            legacyContext.JId = legacyContext.JId ?? CacheLegacyAccessHelpers.PerformCacheCall(GetJIdRoutine);
+            var sameServer = string.Equals(legacyContext.CacheHost, host, StringComparison.OrdinalIgnoreCase) && legacyContext.CacheLegacyPort == port;
+            legacyContext.JId = (sameServer ? legacyContext.JId : null) ?? CacheLegacyAccessHelpers.PerformCacheCall(GetJIdRoutine);
             legacyContext.CacheHost = host;
             legacyContext.CacheLegacyPort = port;
             legacyContext.CacheWebServicePort = NetworkHelper.GetCacheWebServicePort(cacheFactory);
