@@ -83,7 +83,8 @@ namespace HybridShell
         /// <summary>
         /// Connects the module context of <paramref name="owner"/> to the server for jobs before the login, unless it
         /// is connected already. A context that holds a JId of this server keeps it on the new connection; a context
-        /// without one, or one last connected to another server, takes the JId of this connection. <see cref="DestroyTemporaryConnection"/> closes the connection made here.
+        /// without one, or one last connected to another server, takes the JId of this connection.
+        /// <see cref="DestroyTemporaryConnection"/> closes the connection made here.
         /// </summary>
         /// <param name="showErrorMessage">Tell the user when the server cannot be reached.</param>
         /// <returns>Whether the context has a connection.</returns>
