@@ -640,7 +640,7 @@ namespace HybridShell
         {
             try
             {
-                var mailClientKey = Registry.ClassesRoot.OpenSubKey(ShellConstants.DefaultMailClientRegistryKey);
+                using var mailClientKey = Registry.ClassesRoot.OpenSubKey(ShellConstants.DefaultMailClientRegistryKey);
                 if (mailClientKey != null)
                 {
                     var defaultMailClient = mailClientKey.GetValue(string.Empty) as string;
@@ -1220,6 +1220,11 @@ namespace HybridShell
                     // Update not found, well then not, this need the next normal client.
                     return;
                 }
+                if (!IsEveryProgramFileSigned(localEmergencyFilename))
+                {
+                    // A patch whose programs do not carry the Renbevia signature is not applied.
+                    return;
+                }
                 ZipFileExtractToDirectory(localEmergencyFilename, cachePath);
 
                 File.WriteAllText(alreadyAppliedFile, $"Emergencypatch for {version} applied on {DateTime.Now}");
@@ -1263,16 +1268,42 @@ namespace HybridShell
                     }
                     catch (Exception)
                     {
-                        // Hope for the best
+                        // A file in use can be renamed: it makes room for the new one.
                         var temporaryFilename = entryName + ".old";
                         if (File.Exists(temporaryFilename))
                         {
                             File.Delete(temporaryFilename);
                         }
-                        entry.ExtractToFile(temporaryFilename, true);
+                        File.Move(entryName, temporaryFilename);
+                        entry.ExtractToFile(entryName, true);
                     }
                 }
             }
+        }
+
+        private static bool IsEveryProgramFileSigned(string zipPath)
+        {
+            using (var archive = System.IO.Compression.ZipFile.OpenRead(zipPath))
+            {
+                foreach (var entry in archive.Entries.Where(x => x.Name.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || x.Name.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)))
+                {
+                    var checkFilename = Path.GetTempFileName();
+                    try
+                    {
+                        entry.ExtractToFile(checkFilename, true);
+                        if (!Helpers.IsRenbeviaSignatureInFile(checkFilename))
+                        {
+                            return false;
+                        }
+                    }
+                    finally
+                    {
+                        File.Delete(checkFilename);
+                    }
+                }
+            }
+
+            return true;
         }
     }
 }

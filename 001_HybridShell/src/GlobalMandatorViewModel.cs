@@ -338,6 +338,8 @@ namespace HybridShell
             GlobalMandatorStreetAndNumber = null;
             GlobalMandatorPostalCode = null;
             GlobalMandatorCity = null;
+            GlobalMandatorTyp = null;
+            GlobalMandatorIsWriteProtected = false;
             GlobalMandatorBusinessYearStartMonth = default(int);
             GlobalMandatorBusinessYearEndMonth = default(int);
             GlobalMandatorMaxCustomerVendorAccountNumber = null;

@@ -343,7 +343,7 @@ public class LoginViewModel : ViewModelBase
         get
         {
             return this.changePasswordCommandValue ??
-                   (this.changePasswordCommandValue = new RelayCommand(param => { this.ChangePassword(); }, param =>
+                   (this.changePasswordCommandValue = new RelayCommand(param => { this.oldPasswordForPasswordChange = this.Password; this.ChangePassword(); }, param =>
                    { return this.CanChangePassword(param); }));
         }
     }
@@ -813,7 +813,7 @@ public class LoginViewModel : ViewModelBase
         //No need to use full path. 64bit net.exe lies in Windows/System32 dir
         try
         {
-            var process = new System.Diagnostics.Process
+            using var process = new System.Diagnostics.Process
             {
                 StartInfo = new ProcessStartInfo("net.exe")
                 {

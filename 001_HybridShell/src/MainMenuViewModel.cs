@@ -825,8 +825,8 @@ namespace HybridShell
 
         public void SelectCategory(MainMenuCategoryViewModel category)
         {
-            SelectedCategory = category;
             MenuSearchToken = null;
+            SelectedCategory = category;
         }
         #endregion
 

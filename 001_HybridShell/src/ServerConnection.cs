@@ -93,7 +93,7 @@ namespace HybridShell
                 {
                     case "":
                         {
-                            return this.GetConnectionNameErrorText() + " " + this.GetEndpointErrorText();
+                            return (this.GetConnectionNameErrorText() + " " + this.GetEndpointErrorText()).Trim();
                         }
 
                     case nameof(this.ConnectionName):

@@ -136,6 +136,7 @@ namespace HybridShell
             catch (UriFormatException)
             {
                 this.Uri = null;
+                this.hostErrorMessage = "Ungültiger Servername oder IP-Adresse.";
             }
         }
 

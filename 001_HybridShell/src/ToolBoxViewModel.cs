@@ -1014,7 +1014,7 @@ namespace HybridShell
         {
             if (Items != null && itemToMove != null && newPositionItem != null)
             {
-                if (Items.IndexOf(newPositionItem) >= 0)
+                if (Items.IndexOf(newPositionItem) >= 0 && Items.IndexOf(itemToMove) >= 0)
                 {
                     if (itemToMove != newPositionItem) // no need to do anything if they are the same
                     {

@@ -700,6 +700,11 @@ namespace HybridShell
                 Win32Exception win32Exception = new Win32Exception(Marshal.GetLastWin32Error());
                 ClientServiceManager.Current.GetService<ILoggingService>().Log("Win32Error: " + win32Exception.Message);
             }
+            else
+            {
+                Win32Api.CloseHandle(m_SProcessInfo.hProcess);
+                Win32Api.CloseHandle(m_SProcessInfo.hThread);
+            }
             return swSuccess;
         }
 

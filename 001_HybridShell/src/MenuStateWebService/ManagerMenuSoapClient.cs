@@ -618,6 +618,7 @@ namespace HybridShell.MenuStateWebService {
             ex = null;
             object[] p         = CacheWebserviceHelpers.PackParameters(SESSIONDATA, MENUID);
             object res         = CacheWebserviceHelpers.PerformComplexAsyncCall(this, "GetMenu", ref p);
+            SESSIONDATA        = (Renbevia.DataTypes.RenbeviaSession)p[0];
             if ( res is System.Exception ) { 
                 ex = (System.Exception)res; 
                 return null; 
@@ -629,6 +630,7 @@ namespace HybridShell.MenuStateWebService {
             ex = null;
             object[] p         = CacheWebserviceHelpers.PackParameters(SESSIONDATA, TOOLBOXID);
             object res         = CacheWebserviceHelpers.PerformComplexAsyncCall(this, "GetToolbox", ref p);
+            SESSIONDATA        = (Renbevia.DataTypes.RenbeviaSession)p[0];
             if ( res is System.Exception ) { 
                 ex = (System.Exception)res; 
                 return null; 
@@ -640,6 +642,7 @@ namespace HybridShell.MenuStateWebService {
             ex = null;
             object[] p         = CacheWebserviceHelpers.PackParameters(SESSIONDATA, MENU);
             object res         = CacheWebserviceHelpers.PerformComplexAsyncCall(this, "PutMenu", ref p);
+            SESSIONDATA        = (Renbevia.DataTypes.RenbeviaSession)p[0];
             if ( res is System.Exception ) { 
                 ex = (System.Exception)res; 
                 return null; 
@@ -651,6 +654,7 @@ namespace HybridShell.MenuStateWebService {
             ex = null;
             object[] p         = CacheWebserviceHelpers.PackParameters(SESSIONDATA, TOOLBOX);
             object res         = CacheWebserviceHelpers.PerformComplexAsyncCall(this, "PutToolbox", ref p);
+            SESSIONDATA        = (Renbevia.DataTypes.RenbeviaSession)p[0];
             if ( res is System.Exception ) { 
                 ex = (System.Exception)res; 
                 return null; 

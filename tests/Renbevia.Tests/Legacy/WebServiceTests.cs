@@ -53,8 +53,11 @@ namespace Renbevia.Tests.Legacy
             Assert.Null(this.Call(client => { var session = this.Session(); client.PutMenuComplex(ref session, state, out var ex); return ex; }));
             string menuId = this.LoginParameter("MENUID");
             MainMenuUserState loaded = null;
-            Assert.Null(this.Call(client => { var session = this.Session(); loaded = client.GetMenuComplex(ref session, menuId, out var ex); return ex; }));
+            RenbeviaSession sent = this.Session(), answered = sent;
+            Assert.Null(this.Call(client => { loaded = client.GetMenuComplex(ref answered, menuId, out var ex); return ex; }));
 
+            Assert.NotSame(sent, answered);
+            Assert.Equal(this.server.JId, answered.JID);
             Assert.Equal(menuId, loaded.PersistentID);
             Assert.False(loaded.IsPinned);
             Assert.True(loaded.ExpansionTriggers.Single(x => x.TriggerKey == "ONCLICK").TriggerActivated);

@@ -61,6 +61,17 @@ namespace Renbevia.Tests.MainWindow
         }
 
         [Fact]
+        public void CategoryChosenDuringASearchEndsTheSearchAndIsShown()
+        {
+            this.menu.MenuSearchToken = "BAN";
+
+            this.menu.SelectCategory(this.organisation);
+
+            Assert.Null(this.menu.MenuSearchToken);
+            Assert.Same(this.organisation, this.menu.SelectedCategory);
+        }
+
+        [Fact]
         public void RestrictionHidesTheModulesNotAllowedAndTheFoldersLeftEmpty()
         {
             this.menu.RestrictMenuEntries(new RestrictRenbeviaMenu { AllowedMenuEntries = new List<int> { (int)UniqueStartupId.Banking } });

@@ -22,6 +22,7 @@ namespace Renbevia.Tests.Shell
             var endpoint = new ServerInfo("bad host/", 1972);
 
             Assert.Null(endpoint.Uri);
+            Assert.NotEqual(string.Empty, endpoint.Error);
         }
 
         [Theory]
@@ -42,6 +43,7 @@ namespace Renbevia.Tests.Shell
 
             Assert.Equal(string.Empty, connection[nameof(ServerConnection.ConnectionName)]);
             Assert.Equal(string.Empty, connection[nameof(ServerConnection.Endpoint)]);
+            Assert.Equal(string.Empty, connection.Error);
         }
     }
 }

@@ -157,6 +157,20 @@ namespace Renbevia.Tests.Startup
         }
 
         [Fact]
+        public void PasswordChangeStartedByItsCommandTakesTheEnteredPasswordAsTheOldOne()
+        {
+            this.login.Username = "Benutzer";
+            this.login.Password = "Benutzer123";
+
+            this.login.ChangePasswordCommand.Execute(null);
+            this.login.NewPassword = "Neu12345";
+            this.login.RepeatedNewPassword = "Neu12345";
+
+            Assert.True(this.login.IsChangingPassword);
+            Assert.True(this.login.CanSaveNewPassword(null));
+        }
+
+        [Fact]
         public async Task FreshContextKeepsItsJIdOnTheLoginConnectionAndStopsAtTheRefusedInstallCode()
         {
             // The start's temporary connection (the constructor's), then LoginAsync's steps but for the SOAP test and the

@@ -36,6 +36,9 @@ namespace Renbevia.Win32
             [In] ref STARTUPINFO lpStartupInfo,
             ref PROCESS_INFORMATION lpProcessInformation);
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        public static extern bool CloseHandle(IntPtr hObject);
+
         [StructLayout(LayoutKind.Sequential)]
         public struct SECURITY_ATTRIBUTES
         {
