@@ -127,7 +127,7 @@ namespace Renbevia.ModuleBase.Controls
                     accordionItem.DesiredHeight = accordionItem.DesiredSize.Height;
 
                     performedSize = new Size(
-                        performedSize.Width + accordionItem.DesiredSize.Width,
+                        Math.Max(performedSize.Width, accordionItem.DesiredSize.Width),
                         performedSize.Height + accordionItem.DesiredSize.Height);
                 }
 

@@ -84,8 +84,8 @@ namespace Renbevia.ModuleBase.Controls
                     if (newValue != Value)
                     {
                         SetCurrentValue(ValueProperty, newValue);
-                        return;
                     }
+                    return;
                 }
                 SetCurrentValue(ActionsBox.IsValueValidProperty, false);
             }
@@ -100,7 +100,7 @@ namespace Renbevia.ModuleBase.Controls
                 case Key.Return:
                     {
                         var val = ConvertTextToValue(inputTextBox.Text);
-                        if (val != Value)
+                        if (val != Value && (val != null || string.IsNullOrWhiteSpace(inputTextBox.Text)))
                         {
                             SetCurrentValue(ValueProperty, val);
                             UpdateValueSource();
@@ -138,7 +138,7 @@ namespace Renbevia.ModuleBase.Controls
 
             if (inputTextBox.Text.Count(p => p == '-') % 2 == 1) // front check for valid '-' input
             {
-                if (inputTextBox.Text.IndexOf("-") > 0) //if the '-' is not the first char move it to front
+                if (inputTextBox.Text.LastIndexOf("-") > 0) //if a '-' is not the first char move it to front
                 {
                     inputTextBox.Text = "-" + inputTextBox.Text.Replace("-", "");
                     inputTextBox.Select(inputTextBox.Text.Length, 0);

@@ -48,7 +48,7 @@ namespace Renbevia.ModuleBase.Controls
 
                         charList.Add(curChar);
                     }
-                    catch (ArgumentException ex)
+                    catch (Exception ex) when (ex is ArgumentException || ex is OverflowException)
                     {
                         throw new ArgumentException(asciiCode + " " + ExceptionTexts.CharacterIsNotValid, ex);
                     }

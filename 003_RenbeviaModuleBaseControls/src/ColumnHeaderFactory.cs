@@ -91,10 +91,10 @@ namespace Renbevia.ModuleBase.Controls
 
         private ContentPresenter GetColumnHeaderContentPresenter(DataGridColumnHeader columnHeader)
         {
-            if(!columnHeaderContentPresenters.TryGetValue(columnHeader, out var contentPresenter))
+            if(!columnHeaderContentPresenters.TryGetValue(columnHeader, out var contentPresenter) || contentPresenter == null)
             {
                 contentPresenter = Helpers.FindVisualChild<ContentPresenter>(columnHeader);
-                columnHeaderContentPresenters.Add(columnHeader, contentPresenter);
+                columnHeaderContentPresenters[columnHeader] = contentPresenter;
             }
             return contentPresenter;
         }

@@ -57,7 +57,7 @@ namespace Renbevia.ModuleBase.Controls
 
                 return true;
             }
-            return true;
+            return false;
         }
         #endregion Methods
     }

@@ -121,12 +121,12 @@ namespace Renbevia.ModuleBase.Controls
 				}
 				else if (e.Key == Key.Subtract || e.Key == Key.OemMinus)
 				{
-					if (Value != null) Value = Value - 1.0;
+					if (Value != null && Value - 1.0 >= MinValue) Value = Value - 1.0;
 					e.Handled = true;
 				}
 				else if (e.Key == Key.Add || e.Key == Key.OemPlus)
 				{
-					if (Value != null) Value = Value + 1.0;
+					if (Value != null && Value + 1.0 <= MaxValue) Value = Value + 1.0;
 					e.Handled = true;
 				}
 			}
@@ -197,8 +197,8 @@ namespace Renbevia.ModuleBase.Controls
 						}
 					}
 
-					// round value down to the last cent
-					newDef = sign * Math.Floor(newDef * Math.Pow(10, numberCulture.NumberFormat.CurrencyDecimalDigits) + 0.001) / Math.Pow(10, numberCulture.NumberFormat.CurrencyDecimalDigits);
+					// cut the value to the last cent, keeping its sign (a negative zero too)
+					newDef = (newDef < 0 || 1 / newDef < 0 ? -sign : sign) * Math.Floor(Math.Abs(newDef) * Math.Pow(10, numberCulture.NumberFormat.CurrencyDecimalDigits) + 0.001) / Math.Pow(10, numberCulture.NumberFormat.CurrencyDecimalDigits);
 
 					if (newDef == 0)
 					{

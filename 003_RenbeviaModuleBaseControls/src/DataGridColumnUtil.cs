@@ -39,7 +39,7 @@ namespace Renbevia.ModuleBase.Controls
         {
             DataGridColumn column = (DataGridColumn)d;
             DataGrid dataGrid = GetOwner(column);
-            if (column.GetValue(InternalVisibilityProperty) is Visibility visibility)
+            if ((column.GetValue(InternalVisibilityProperty) ?? column.Visibility) is Visibility visibility)
             {
                 if ((bool)e.NewValue)
                 {

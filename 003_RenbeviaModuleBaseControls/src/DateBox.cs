@@ -106,7 +106,7 @@ namespace Renbevia.ModuleBase.Controls
 				{
 					this.calendar.DisplayModeChanged += this.Calendar_DisplayModeChanged;
 					this.calendar.PreviewKeyDown += this.Calendar_PreviewKeyDown;
-					this.calendar.PreviewMouseDoubleClick += this.Calendar_MouseDoubleClick;
+					this.calendar.MouseDoubleClick += this.Calendar_MouseDoubleClick;
 					this.calendar.IsMouseCaptureWithinChanged += this.Calendar_IsMouseCaptureWithinChanged;
 				}
 

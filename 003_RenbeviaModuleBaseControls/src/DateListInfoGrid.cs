@@ -165,6 +165,7 @@ namespace Renbevia.ModuleBase.Controls
                 dropDownButtonElement = GetTemplateChild(DropDownButtonElementName) as ToggleButton;
                 if (null != dropDownButtonElement) dropDownButtonElement.IsMouseCapturedChanged += dropDownButtonElement_IsMouseCapturedChanged;
                 primaryComboBoxElement = GetTemplateChild(PrimaryComboBoxElementName) as ComboBox;
+                DateListInfoGrid_Unloaded(this, null); // the popup of a former template
                 popupElement = GetTemplateChild(popupElementName) as Popup;
                 if (null != popupElement)
                 {
@@ -182,7 +183,29 @@ namespace Renbevia.ModuleBase.Controls
 
                 GotKeyboardFocus += new KeyboardFocusChangedEventHandler(DateListInfoGrid_GotKeyboardFocus);
                 KeyDown += new KeyEventHandler(DateListInfoGrid_KeyDown);
+                Loaded -= DateListInfoGrid_Loaded;
+                Loaded += DateListInfoGrid_Loaded;
+                Unloaded -= DateListInfoGrid_Unloaded;
+                Unloaded += DateListInfoGrid_Unloaded;
             }          
+        }
+
+        // The descriptor keeps the popup and this control while its handler is added: only while loaded.
+        private void DateListInfoGrid_Loaded(object sender, RoutedEventArgs e)
+        {
+            DateListInfoGrid_Unloaded(sender, e);
+            if (null != popupElement)
+            {
+                DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).AddValueChanged(popupElement, PopUp_IsOpenChanged);
+            }
+        }
+
+        private void DateListInfoGrid_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (null != popupElement)
+            {
+                DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).RemoveValueChanged(popupElement, PopUp_IsOpenChanged);
+            }
         }
 
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)

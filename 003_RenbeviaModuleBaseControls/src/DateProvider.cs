@@ -31,8 +31,8 @@ namespace Renbevia.ModuleBase.Controls
         }
 
         public DateProvider(string inputText, DateTime? date)
+            : this(inputText)
         {
-            InputText = inputText;
             CurrentDate = date;
         }
 
@@ -328,7 +328,7 @@ namespace Renbevia.ModuleBase.Controls
                 case 1:
                 case 2:
                     BuildDateFromMonth(InputText);
-                    if (!IsValid)
+                    if (!IsValid && Length == 2)
                     {
                         var day = InputText.Substring(0, 1);
                         var month = InputText.Substring(1, 1);

@@ -123,6 +123,7 @@ public class DmsFileChooserBox : Control, IDropTarget
 		{
 			ClientServiceManager.Current.GetService<IMessageService>().ShowBlockingMessage(
 			Application.Current, string.Format(Texts.FileDoesNotExist, GetDisplayName(file.LongPath) + "\\" + file.NameWithFileType), MessageIntention.Error);
+			return;
 		}
 
 		if (file != null)
@@ -228,7 +229,7 @@ public class DmsFileChooserBox : Control, IDropTarget
 
 	private void SaveSettings()
 	{
-		if (!this.CanChooseLastSelectedFiles)
+		if (!this.CanChooseLastSelectedFiles && !this.PreselectLastFile)
 		{
 			return;
 		}
@@ -273,7 +274,7 @@ public class DmsFileChooserBox : Control, IDropTarget
 		string path = (box.FileModel?.LongPath == null ? null : string.Format(Texts.TextDmsFileChooserBoxDisplayPath, GetDisplayName(box.FileModel.LongPath))) ?? string.Empty;
 		box.SetCurrentValue(DisplayPathProperty, path);
 
-		if (box.FileModel != null)
+		if (box.FileModel != null && box.wasInitialized)
 		{
 			box.UpdateLastSelectedFiles(box.FileModel);
 		}

@@ -276,6 +276,7 @@ namespace Renbevia.ModuleBase.Controls
 					textBoxElement.ActionTriggered += new ActionsTextBox.ActionTriggeredEventHandler(TextBoxElement_ActionTriggered);
 				}
 
+				DropDownInfoGrid_Unloaded(this, null); // the popup of a former template
 				popupElement = GetTemplateChild(popupElementName) as Popup;
 				if (popupElement != null)
 				{
@@ -295,6 +296,28 @@ namespace Renbevia.ModuleBase.Controls
 
 				GotKeyboardFocus += new KeyboardFocusChangedEventHandler(DropDownInfoGrid_GotKeyboardFocus);
 				KeyDown += new KeyEventHandler(DropDownInfoGrid_KeyDown);
+				Loaded -= DropDownInfoGrid_Loaded;
+				Loaded += DropDownInfoGrid_Loaded;
+				Unloaded -= DropDownInfoGrid_Unloaded;
+				Unloaded += DropDownInfoGrid_Unloaded;
+			}
+		}
+
+		// The descriptor keeps the popup and this control while its handler is added: only while loaded.
+		private void DropDownInfoGrid_Loaded(object sender, RoutedEventArgs e)
+		{
+			DropDownInfoGrid_Unloaded(sender, e);
+			if (popupElement != null)
+			{
+				DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).AddValueChanged(popupElement, PopUp_IsOpenChanged);
+			}
+		}
+
+		private void DropDownInfoGrid_Unloaded(object sender, RoutedEventArgs e)
+		{
+			if (popupElement != null)
+			{
+				DependencyPropertyDescriptor.FromProperty(Popup.IsOpenProperty, typeof(Popup)).RemoveValueChanged(popupElement, PopUp_IsOpenChanged);
 			}
 		}
 

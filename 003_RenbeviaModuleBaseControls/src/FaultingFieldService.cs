@@ -1,9 +1,9 @@
 /*
  * Keeps one static registry from each top-most tagged view to a dictionary of field names and
- * elements, filled when FaultingField gets a non-blank name and emptied per view when that view
- * unloads. FocusFaultingField resolves a view model's view and looks the name up in that view's
- * dictionary. It then activates the element's ancestor tabs, scrolls to the element and focuses
- * it.
+ * elements, filled when FaultingField gets a non-blank name and whenever its element loads, and
+ * emptied per view when that view unloads. FocusFaultingField resolves a view model's view and
+ * looks the name up in that view's dictionary. It then activates the element's ancestor tabs,
+ * scrolls to the element and focuses it.
  */
 using Renbevia.Core;
 using System;
@@ -29,22 +29,22 @@ namespace Renbevia.ModuleBase.Controls
             {
                 return;
             }
-            // An element that is not loaded yet registers on its first Loaded instead; declaring
-            // the handler before assigning it lets the delegate unsubscribe itself, so this
-            // happens only once.
-            if (!owner.IsLoaded)
-            {
-                RoutedEventHandler loadedHandler = null;
-                loadedHandler = delegate
-                {
-                    AddElementToList(newFaultingField, owner);
-                    owner.Loaded -= loadedHandler;
-                };
-                owner.Loaded += loadedHandler;
-            }
-            else
+            // An element registers on every Loaded, as its view's dictionary is dropped when the
+            // view unloads; one that is loaded already registers at once as well.
+            owner.Loaded -= Owner_Loaded;
+            owner.Loaded += Owner_Loaded;
+            if (owner.IsLoaded)
             {
                 AddElementToList(newFaultingField, owner);
+            }
+        }
+
+        private static void Owner_Loaded(object sender, RoutedEventArgs e)
+        {
+            var owner = (FrameworkElement)sender;
+            if (!string.IsNullOrWhiteSpace(GetFaultingField(owner)))
+            {
+                AddElementToList(GetFaultingField(owner), owner);
             }
         }
         private static void RemoveControlAndElementsFromList(FrameworkElement control)

@@ -369,7 +369,11 @@ namespace Renbevia.ModuleBase.Controls
                             ResourcePath = inputTextBox.Text;
                         }                            
                         SetDisplayInfo();                         
-                    }                    
+                    }
+                    else if (CheckResourceExisting)
+                    {
+                        ValidateResource(ResourcePath);
+                    }
                 }
                 else
                 {
@@ -395,6 +399,10 @@ namespace Renbevia.ModuleBase.Controls
             else if (ResourceType == FileChooserResourceType.Directory)
             {
                 IsResourceValid = Directory.Exists(path);
+            }
+            else if (ResourceType == FileChooserResourceType.SaveFile)
+            {
+                IsResourceValid = Directory.Exists(Path.GetDirectoryName(path));
             }
 
             return IsResourceValid;

@@ -101,12 +101,12 @@ namespace Renbevia.ModuleBase.Controls
                 return false;
             }
 
-            // An odd number of minus signs means negative. Any sign not already in front is
+            // An odd number of minus signs means negative. Any sign not alone in front is
             // gathered into one leading minus, so "5-" becomes "-5", and the caret moves to the
             // end. An even number cancels out, so "-5-" or "--5" becomes "5".
             if (Text.Count(p => p == '-') % 2 == 1)
             {
-                if (Text.IndexOf("-") > 0)
+                if (Text.LastIndexOf("-") > 0)
                 {
                     Text = "-" + Text.Replace("-", "");
                     this.SelectionStart = Text.Length;

@@ -270,13 +270,13 @@ namespace Renbevia.ModuleBase.Controls
         {
             if (Value == null)
             {
-                Value = Math.Max(0, Minimum ?? int.MinValue);
+                Value = Math.Min(Math.Max(0, Minimum ?? int.MinValue), Maximum ?? int.MaxValue);
                 return;
             }
-            int? val = Value + Increment * factor;
+            long? val = (long?)Value + (long)Increment * factor;
             if (Maximum != null && (val <= Maximum))
             {
-                SetValue(ValueProperty, val);
+                SetValue(ValueProperty, (int?)val);
             }
         }
 
@@ -293,13 +293,13 @@ namespace Renbevia.ModuleBase.Controls
         {
             if (Value == null)
             {
-                Value = Math.Min(0, Maximum ?? int.MaxValue);
+                Value = Math.Max(Math.Min(0, Maximum ?? int.MaxValue), Minimum ?? int.MinValue);
                 return;
             }
-            int? val = Value - Increment * factor;
+            long? val = (long?)Value - (long)Increment * factor;
             if (Minimum != null && (val >= Minimum))
             {
-                SetValue(ValueProperty, val);
+                SetValue(ValueProperty, (int?)val);
             }
         }
 
@@ -319,6 +319,8 @@ namespace Renbevia.ModuleBase.Controls
                     inputTextBox.PreviewKeyDown += InputTextBox_KeyDown;
                     inputTextBox.MouseWheel -= InputTextBox_MouseWheel;
                     inputTextBox.MouseWheel += InputTextBox_MouseWheel;
+                    inputTextBox.LostFocus -= InputTextBox_LostFocus;
+                    inputTextBox.LostFocus += InputTextBox_LostFocus;
                 }
             }
             if (increaseButton == null)

@@ -5,6 +5,7 @@ using System.Windows.Input;
 namespace Renbevia.ModuleBase.Controls
 {
     using System.ComponentModel;
+    using System.Runtime.CompilerServices;
     using System.Windows.Controls;
     using Renbevia.Core;
 
@@ -51,6 +52,8 @@ namespace Renbevia.ModuleBase.Controls
                 new PropertyMetadata(false, IsHorizontalScrollingOnMouseWheelEnabledChangedHandler));
 
         private const double tolerance = 40;
+
+        private static readonly ConditionalWeakTable<ListBox, EventHandler> AutoScrollToCurrentItemHandlers = new ConditionalWeakTable<ListBox, EventHandler>();
 
         #region AutoScrollToEndOfNewList
 
@@ -107,10 +110,11 @@ namespace Renbevia.ModuleBase.Controls
                 var itemCollection = listBox.Items;
                 bool autoScroll = (bool)e.NewValue;
 
-                var eventHandler = new EventHandler((s1, e2) =>
+                // One handler a list box, so that switching off removes the one switching on added.
+                var eventHandler = AutoScrollToCurrentItemHandlers.GetValue(listBox, _ => new EventHandler((s1, e2) =>
                 {
                     AutoScrollToPosition(listBox, listBox.Items.CurrentPosition);
-                });
+                }));
 
                 if (autoScroll)
                 {
@@ -347,12 +351,16 @@ namespace Renbevia.ModuleBase.Controls
         {
             if (source is ListBox listBox)
             {
-                listBox.Loaded += ListBoxOnLoaded;
-
-                // if already loaded, update to apply to current selected item by default
-                if (listBox.IsLoaded)
+                listBox.Loaded -= ListBoxOnLoaded;
+                if ((bool)e.NewValue)
                 {
-                    FocusSelectedItem(listBox);
+                    listBox.Loaded += ListBoxOnLoaded;
+
+                    // if already loaded, update to apply to current selected item by default
+                    if (listBox.IsLoaded)
+                    {
+                        FocusSelectedItem(listBox);
+                    }
                 }
             }
         }
@@ -391,7 +399,11 @@ namespace Renbevia.ModuleBase.Controls
         {
             if (source is ListBox listBox)
             {
-                listBox.PreviewMouseWheel += OnPreviewMouseWheel;
+                listBox.PreviewMouseWheel -= OnPreviewMouseWheel;
+                if ((bool)e.NewValue)
+                {
+                    listBox.PreviewMouseWheel += OnPreviewMouseWheel;
+                }
             }
             else
             {

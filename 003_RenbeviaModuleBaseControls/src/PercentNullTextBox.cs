@@ -435,7 +435,7 @@ namespace Renbevia.ModuleBase.Controls
             if ((InputMode == NumberInputMode.NumberAndFractions) && (e.Key == Key.Decimal))
             {
                 e.Handled = true;
-                Select(Text.Length - NumberCulture.NumberFormat.PercentDecimalDigits, 0);
+                Select(Math.Max(Text.Length - NumberCulture.NumberFormat.PercentDecimalDigits, 0), 0);
             }
         }
     }

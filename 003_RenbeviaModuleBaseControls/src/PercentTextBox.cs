@@ -116,7 +116,7 @@ namespace Renbevia.ModuleBase.Controls
             if ((InputMode == NumberInputMode.NumberAndFractions) && (e.Key == Key.Decimal))
             {
                 e.Handled = true;
-                this.Select(Text.Length - numberCulture.NumberFormat.PercentDecimalDigits, 0);
+                this.Select(Math.Max(Text.Length - numberCulture.NumberFormat.PercentDecimalDigits, 0), 0);
             }
         }
 

@@ -200,7 +200,7 @@ namespace Renbevia.ModuleBase.Controls
         /// </summary>
         private ObservableCollection<QuickSelectItem> ConvertToQuickSelectItemList(IEnumerable<KeyValuePair<string, string>> pairs)
         {
-            var quickSelectItems = pairs.Select(item => new QuickSelectItem(item.Key, item.Value));
+            var quickSelectItems = pairs.Select(item => new QuickSelectItem(item.Key, item.Value)).ToList();
             foreach (var quickSelectItem in quickSelectItems)
             {
                 quickSelectItem.CanRemoveItem = this.CanRemoveItem(quickSelectItem);

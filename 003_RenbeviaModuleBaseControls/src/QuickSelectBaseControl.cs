@@ -67,7 +67,7 @@ namespace Renbevia.ModuleBase.Controls
                 FormattedText fText = new FormattedText("AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA", CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(this.FontFamily, this.FontStyle, this.FontWeight, this.FontStretch), this.FontSize, Brushes.Black, VisualTreeHelper.GetDpi(this).PixelsPerDip);
 
                 var height = fText.Height * 10;
-                var pos = this.quickSelect.TranslatePoint(new Point(0, this.ActualHeight), parent);
+                var pos = this.TranslatePoint(new Point(0, this.ActualHeight), parent);
 
                 // For example, a line height of 16 gives 160. At pos.Y 500 in a parent 600 high,
                 // 660 exceeds 600, so the adorner moves up by the smaller of its own height and

@@ -407,7 +407,7 @@ namespace Renbevia.ModuleBase.Controls
                 return null;
             }
             var itemIndex = Items.IndexOf(item);
-            var columnItem = GetColumnItems()[itemIndex];
+            var columnItem = itemIndex >= 0 && itemIndex < GetColumnItems().Length ? GetColumnItems()[itemIndex] : null;
             return columnItem;
         }
 
@@ -437,7 +437,7 @@ namespace Renbevia.ModuleBase.Controls
 
             if (!instance.updatingSelection)
             {
-                instance.SetCurrentValue(SelectedItemsProperty, new object[] { e.NewValue });
+                instance.SetCurrentValue(SelectedItemsProperty, e.NewValue == null ? new object[0] : new object[] { e.NewValue });
             }
         }
 

@@ -88,6 +88,15 @@ namespace Renbevia.ModuleBase.Controls
 		private void SplitButton_Loaded(object sender, RoutedEventArgs e)
 		{
 			this.wasLoaded = true;
+			if (comboBoxElement != null)
+			{
+				// Unloaded detaches these; removed first, so the load after OnApplyTemplate adds nothing twice.
+				this.KeyDown -= SplitButton_KeyDown;
+				this.KeyDown += SplitButton_KeyDown;
+				var isDropDownOpenDescriptor = DependencyPropertyDescriptor.FromProperty(ComboBox.IsDropDownOpenProperty, typeof(ComboBox));
+				isDropDownOpenDescriptor.RemoveValueChanged(comboBoxElement, ComboBox_IsOpenChanged);
+				isDropDownOpenDescriptor.AddValueChanged(comboBoxElement, ComboBox_IsOpenChanged);
+			}
 			this.Initialize();
 		}
 

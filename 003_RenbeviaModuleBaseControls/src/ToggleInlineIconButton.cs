@@ -22,7 +22,7 @@ namespace Renbevia.ModuleBase.Controls
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(ToggleInlineIconButton), new FrameworkPropertyMetadata(typeof(ToggleInlineIconButton)));
             // OG92421 DA149855_toggle의 컨트롤은 current row를 바꾸는 기능이 없다
-            ClickModeProperty.OverrideMetadata(typeof(IconButtonBase), new FrameworkPropertyMetadata(ClickMode.Press));
+            ClickModeProperty.OverrideMetadata(typeof(ToggleInlineIconButton), new FrameworkPropertyMetadata(ClickMode.Press));
         }
 
         public static readonly DependencyProperty UncheckedIconProperty =

@@ -88,7 +88,7 @@ namespace Renbevia.ModuleBase.Controls
                 foreach (UIElement child in children)
                 {
                     child.Measure(constraint);
-                    resultMeasurement = new Size(resultMeasurement.Width + child.DesiredSize.Width, resultMeasurement.Height + child.DesiredSize.Width);
+                    resultMeasurement = new Size(System.Math.Max(resultMeasurement.Width, child.DesiredSize.Width), resultMeasurement.Height + child.DesiredSize.Height);
                 }
                 return resultMeasurement;
             }

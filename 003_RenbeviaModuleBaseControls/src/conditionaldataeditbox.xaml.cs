@@ -351,10 +351,10 @@ namespace Renbevia.ModuleBase.Controls
 				{
 					c.FillComboList(data.List);
 				}
-				// A value missing from the list is added as an extra item so the SelectedItem
-				// assignment below can find it. ArrayList.Contains uses Equals, so an equal string
-				// counts as present.
-				if (!data.List.Contains(((ComboTextValue)e.NewValue).Value))
+				// A value missing from the combo is added as an extra item so the SelectedItem
+				// assignment below can find it. Contains uses Equals, so an equal string counts as
+				// present.
+				if (!c.TextDataCombo.Items.Contains(((ComboTextValue)e.NewValue).Value))
 				{
 					c.TextDataCombo.Items.Add(((ComboTextValue)e.NewValue).Value);
 				}

@@ -118,6 +118,7 @@ namespace Renbevia.Tests.Controls
             {
                 Assert.Equal("01.05", Analyse(new DayMonthModeProvider("5", DateBoxUsage.FromDate)));
                 Assert.Equal("31.05", Analyse(new DayMonthModeProvider("5", DateBoxUsage.UntilDate)));
+                Assert.Null(Analyse(new DayMonthModeProvider("0", DateBoxUsage.FromDate)));
                 return 0;
             });
         }
@@ -132,6 +133,17 @@ namespace Renbevia.Tests.Controls
                 Assert.Equal("01.2024", Analyse(new MonthYearModeProvider("2024", DateBoxUsage.FromDate)));
                 Assert.Equal("12.2024", Analyse(new MonthYearModeProvider("2024", DateBoxUsage.UntilDate)));
                 Assert.Null(Analyse(new MonthYearModeProvider("1324", DateBoxUsage.FromDate)));
+                return 0;
+            });
+        }
+
+        [Fact]
+        public void ProviderGivenTheCurrentDateAnalysesItsTextAsWithoutIt()
+        {
+            InCulture("de-DE", () =>
+            {
+                Assert.Equal("01.05.2024", Analyse(new DayMonthYearModeProvider("010524", new DateTime(2020, 1, 1), DateBoxUsage.Standard)));
+                Assert.Null(Analyse(new MonthYearModeProvider(null, new DateTime(2020, 1, 1), DateBoxUsage.Standard)));
                 return 0;
             });
         }
