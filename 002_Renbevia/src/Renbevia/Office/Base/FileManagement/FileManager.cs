@@ -106,7 +106,7 @@ namespace Renbevia.Office.Base.FileManagement
 
         static private string path;
 
-        private Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
+        private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
             try
             {
@@ -150,6 +150,7 @@ namespace Renbevia.Office.Base.FileManagement
 
             if (Helpers.IsHybridShell() == false)
             {
+                AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
                 AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
             }
 
@@ -252,7 +253,7 @@ namespace Renbevia.Office.Base.FileManagement
         {
             try
             {
-                var process = new Process
+                using var process = new Process
                 {
                     StartInfo =
                     {
@@ -316,7 +317,8 @@ namespace Renbevia.Office.Base.FileManagement
             if (host.Contains('.') && ClientServiceManager.Current.GetService<IDmsService>()
                     .DetermineWebDavIsActive(this, false))
             {
-                dmsContext.LegacyContext.CacheHost = ConvertIPAddressToHostname(host);
+                var hostname = ConvertIPAddressToHostname(host);
+                dmsContext.LegacyContext.CacheHost = string.IsNullOrEmpty(hostname) ? host : hostname;
             }
 
             ShellInfrastructure.StartupHelper.PrepareEnvironment(false);
@@ -349,7 +351,7 @@ namespace Renbevia.Office.Base.FileManagement
         {
             try
             {
-                var process = new Process
+                using var process = new Process
                 {
                     StartInfo =
                     {
