@@ -22,7 +22,7 @@ namespace Renbevia.Office.Base.Classes
         /// </summary>
         public static List<string[]> GetConnections(string cacheIp, string cachePort, string credentials)
         {
-            object c = null;
+            object cacheInstance = null;
             object connectionStrings = null;
             object factory = null;
 
@@ -39,13 +39,13 @@ namespace Renbevia.Office.Base.Classes
                 }
 
                 // create an instance of our cache class
-                c = factory.GetType().InvokeMember("New", System.Reflection.BindingFlags.InvokeMethod, null, factory, new object[] { "Auswertungen.OfficeManagerWebDav" });
+                cacheInstance = factory.GetType().InvokeMember("New", System.Reflection.BindingFlags.InvokeMethod, null, factory, new object[] { "Auswertungen.OfficeManagerWebDav" });
 
                 // instance method, with no parameters
-                connectionStrings = InvokeCacheMethod(c, "getServerList", new string[] { });
+                connectionStrings = InvokeCacheMethod(cacheInstance, "getServerList", new string[] { });
 
                 // don't forget to close
-                c.GetType().InvokeMember("sys_close", System.Reflection.BindingFlags.InvokeMethod, null, c, null);
+                cacheInstance.GetType().InvokeMember("sys_close", System.Reflection.BindingFlags.InvokeMethod, null, cacheInstance, null);
 
                 List<string[]> returnResult = new List<string[]>();
 
@@ -69,9 +69,9 @@ namespace Renbevia.Office.Base.Classes
                     if (Marshal.IsComObject(connectionStrings))
                         Marshal.FinalReleaseComObject(connectionStrings);
 
-                if (c != null)
-                    if (Marshal.IsComObject(c))
-                        Marshal.FinalReleaseComObject(c);
+                if (cacheInstance != null)
+                    if (Marshal.IsComObject(cacheInstance))
+                        Marshal.FinalReleaseComObject(cacheInstance);
 
                 if (factory!=null)
                     if (Marshal.IsComObject(factory))
