@@ -104,17 +104,17 @@ namespace Renbevia.Office.Base.FileManagement
             return dictWindows;
         }
 
-        static private string path;
+        static private string assemblyFolder;
 
         private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
             try
             {
-                var assemblyNameAndMajorVersion = args.Name.Substring(0, args.Name.IndexOf(",")) + ".dll";
-                var lowerCase = assemblyNameAndMajorVersion?.ToLower();
-                if (lowerCase == null)
+                var assemblyFileName = args.Name.Substring(0, args.Name.IndexOf(",")) + ".dll";
+                var lowerCaseFileName = assemblyFileName?.ToLower();
+                if (lowerCaseFileName == null)
                     return null;
-                var pathToTarget = Path.Combine(path, lowerCase);
+                var pathToTarget = Path.Combine(assemblyFolder, lowerCaseFileName);
                 if (File.Exists(pathToTarget))
                 {
                     return Assembly.LoadFrom(pathToTarget);
@@ -146,7 +146,7 @@ namespace Renbevia.Office.Base.FileManagement
 
         private void Init()
         {
-            path = (string)Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\VB and VBA Program Settings\RENBEVIA\WiN-ner", "WINnerPfad", string.Empty);
+            assemblyFolder = (string)Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\VB and VBA Program Settings\RENBEVIA\WiN-ner", "WINnerPfad", string.Empty);
 
             if (Helpers.IsHybridShell() == false)
             {
@@ -880,7 +880,7 @@ namespace Renbevia.Office.Base.FileManagement
                         dmsFileId = new DmsFileId(preSelectedFile);
                     }
 
-                    var viewModelLifecycle = new SelectFileViewModel(viewModel, (SelectFileType?) type, "SelectFileView",
+                    var viewModelLifecycle = new SelectFileViewModel(viewModel, type, "SelectFileView",
                         preSelectedFolders, dmsFileId);
 
                     var moduleLauncherProvider =
