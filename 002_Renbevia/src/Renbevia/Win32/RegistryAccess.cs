@@ -35,7 +35,7 @@ namespace Renbevia.Win32
                     key?.DeleteValue(name, false);
                 }
 
-                return (string)null;
+                return null;
             });
         }
 
