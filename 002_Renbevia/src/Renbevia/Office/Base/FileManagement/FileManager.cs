@@ -342,7 +342,7 @@ namespace Renbevia.Office.Base.FileManagement
             ShellInfrastructure.StartupHelper.PrepareEnvironment(false);
             ClientServiceManager.Current.GetService<ILoggingService>().Log("Start Belegverknuepfung");
             var jsonSerializedFiles = JsonConvert.SerializeObject(files);
-            ClientServiceManager.Current.GetService<IEventAggregatorService>().PublishProcessIndependent(new OpenModule { ModuleKey = 10320, SerializedData = jsonSerializedFiles });
+            ClientServiceManager.Current.GetService<IEventAggregatorService>().PublishProcessIndependent(new OpenModule { ModuleKey = (int)UniqueStartupId.DmsViewer, SerializedData = jsonSerializedFiles });
 
             return true;
         }
