@@ -10,13 +10,13 @@ namespace Renbevia.ModuleBase.Controls
 {
 	public class StringReferenceItem
 	{
-		private string displayValueValue;
+		private string displayValue;
 		private string referenceValue;
 
 		public string DisplayValue
 		{
-			get { return this.displayValueValue; }
-			set { this.displayValueValue = value; }
+			get { return this.displayValue; }
+			set { this.displayValue = value; }
 		}
 
 		public string Reference
@@ -38,13 +38,13 @@ namespace Renbevia.ModuleBase.Controls
 
 	public class ObjectReferenceItem
 	{
-		private string displayValueValue;
+		private string displayValue;
 		private object referenceValue;
 
 		public string DisplayValue
 		{
-			get { return this.displayValueValue; }
-			set { this.displayValueValue = value; }
+			get { return this.displayValue; }
+			set { this.displayValue = value; }
 		}
 
 		/// <summary>
@@ -69,13 +69,13 @@ namespace Renbevia.ModuleBase.Controls
 
 	public class LongReferenceItem
 	{
-		private string displayValueValue;
+		private string displayValue;
 		private long referenceValue;
 
 		public string DisplayValue
 		{
-			get { return this.displayValueValue; }
-			set { this.displayValueValue = value; }
+			get { return this.displayValue; }
+			set { this.displayValue = value; }
 		}
 
 		public long Reference
