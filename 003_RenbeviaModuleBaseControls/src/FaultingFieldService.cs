@@ -16,15 +16,15 @@ namespace Renbevia.ModuleBase.Controls
 {
     public class FaultingFieldService
 	{
-		public static void SetFaultingField(UIElement element, string value) => element.SetValue(FaultingFieldProperty, (object)value);
+		public static void SetFaultingField(UIElement element, string value) => element.SetValue(FaultingFieldProperty, value);
 		public static string GetFaultingField(UIElement element) => (string)element.GetValue(FaultingFieldProperty);
         /// <summary>
         /// Ignores null, non-string and whitespace-only names, and elements that are not
         /// FrameworkElements.
         /// </summary>
-        private static void FaultingFieldChangedHandler(DependencyObject dObj, DependencyPropertyChangedEventArgs e)
+        private static void FaultingFieldChangedHandler(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            FrameworkElement owner = dObj as FrameworkElement;
+            FrameworkElement owner = source as FrameworkElement;
             if (!(e.NewValue is string newFaultingField) || string.IsNullOrWhiteSpace(newFaultingField) || owner == null)
             {
                 return;

@@ -26,16 +26,16 @@ namespace Renbevia.ModuleBase.Controls
             typeof(string), typeof(FontRelativeSizingService),
             new PropertyMetadata(StringForWidthChangedHandler));
 
-        public static void SetStringForWidth(UIElement element, string value) => element.SetValue(StringForWidthProperty, (object)value);
+        public static void SetStringForWidth(UIElement element, string value) => element.SetValue(StringForWidthProperty, value);
 		public static string GetStringForWidth(UIElement element) => (string)element.GetValue(StringForWidthProperty);
 		/// <summary>
 		/// Runs only for Controls, since Width and the font values are read from Control. It
 		/// attaches font tracking and measures at once, even when the new string is empty, in which
 		/// case Width stays as it was.
 		/// </summary>
-		private static void StringForWidthChangedHandler(DependencyObject dObj, DependencyPropertyChangedEventArgs e)
+		private static void StringForWidthChangedHandler(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            if (!(dObj is Control control))
+            if (!(source is Control control))
             {
                 return;
             }
@@ -47,7 +47,7 @@ namespace Renbevia.ModuleBase.Controls
         /// <summary>
         /// Makes control square. The height is taken from width.
         /// </summary>
-        public static void SetIsSquare(UIElement element, bool value) => element.SetValue(IsSquareProperty, (object)value);
+        public static void SetIsSquare(UIElement element, bool value) => element.SetValue(IsSquareProperty, value);
 		public static bool GetIsSquare(UIElement element) => (bool)element.GetValue(IsSquareProperty);
 
 		public static readonly DependencyProperty IsSquareProperty =
@@ -68,7 +68,7 @@ namespace Renbevia.ModuleBase.Controls
         /// Sets StringForWidthProperty to a string of given length
         /// containing digits 8 so it needs many pixels.
         /// </summary>
-        public static void SetWidthInDigits(UIElement element, int value) => element.SetValue(WidthInDigitsProperty, (object)value);
+        public static void SetWidthInDigits(UIElement element, int value) => element.SetValue(WidthInDigitsProperty, value);
 		public static int GetWidthInDigits(UIElement element) => (int)element.GetValue(WidthInDigitsProperty);
 
 		public static readonly DependencyProperty WidthInDigitsProperty =
@@ -92,7 +92,7 @@ namespace Renbevia.ModuleBase.Controls
             control.SetValue(StringForWidthProperty, new string('8', (int)e.NewValue));
         }
 
-        public static void SetWidthAddition(UIElement element, double value) => element.SetValue(WidthAdditionProperty, (object)value);
+        public static void SetWidthAddition(UIElement element, double value) => element.SetValue(WidthAdditionProperty, value);
 		public static double GetWidthAddition(UIElement element) => (double)element.GetValue(WidthAdditionProperty);
 
 		/// <summary>
@@ -118,7 +118,7 @@ namespace Renbevia.ModuleBase.Controls
             typeof(bool), typeof(FontRelativeSizingService),
             new PropertyMetadata(ForceIntegerWidthChangedHandler));
 
-        public static void SetForceIntegerWidth(UIElement element, bool value) => element.SetValue(ForceIntegerWidthProperty, (object)value);
+        public static void SetForceIntegerWidth(UIElement element, bool value) => element.SetValue(ForceIntegerWidthProperty, value);
 		public static bool GetForceIntegerWidth(UIElement element) => (bool)element.GetValue(ForceIntegerWidthProperty);
 		private static void ForceIntegerWidthChangedHandler(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
@@ -126,7 +126,7 @@ namespace Renbevia.ModuleBase.Controls
             {
                 return;
             }
-            UpdateWidth(source as Control);
+            UpdateWidth(control);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Renbevia.ModuleBase.Controls
             DependencyProperty.RegisterAttached("ChangedHandler",
             typeof(EventHandler), typeof(FontRelativeSizingService), null);
 
-        public static void SetChangedHandler(UIElement element, EventHandler value) => element.SetValue(ChangedHandlerProperty, (object)value);
+        public static void SetChangedHandler(UIElement element, EventHandler value) => element.SetValue(ChangedHandlerProperty, value);
 		public static EventHandler GetChangedHandler(UIElement element) => (EventHandler)element.GetValue(ChangedHandlerProperty);
 
 		#region Private Methods
