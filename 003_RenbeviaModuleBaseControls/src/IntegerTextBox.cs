@@ -132,27 +132,26 @@ namespace Renbevia.ModuleBase.Controls
             {
                 if (Text.StartsWith("00"))
                 {
-                    var x = Text.TrimStart('0');
-                    if (x.Length == 0 && AllowSingleZero)
-                        x = "0";
+                    var trimmed = Text.TrimStart('0');
+                    if (trimmed.Length == 0 && AllowSingleZero)
+                        trimmed = "0";
 
                     // The caret stays at the end only if it was there before the trim; otherwise
                     // the text is replaced and the caret is left where the text box puts it.
                     if (this.SelectionStart == Text.Length)
                     {
-                        this.Text = x;
+                        this.Text = trimmed;
                         this.SelectionStart = Text.Length;
                     }
                     else
-                        this.Text = x;
+                        this.Text = trimmed;
                 }
 
                 // Without single zeros, any leading zero is stripped as well, so "05" becomes "5"
                 // and "0" becomes empty.
                 if (!AllowSingleZero && Text.StartsWith("0"))
                 {
-                    var x = Text.TrimStart('0');
-                    this.Text = x;
+                    this.Text = Text.TrimStart('0');
                     this.SelectionStart = Text.Length;
                 }
 

@@ -472,18 +472,18 @@ namespace Renbevia.ModuleBase.Controls
             {
                 return false;
             }
-            if (!TryParseAndAcceptMinus(inputTextBox.Text, out int num))
+            if (!TryParseAndAcceptMinus(inputTextBox.Text, out int parsedValue))
             {
                 return false;
             }
-            if (Maximum.HasValue && (num > Maximum))
+            if (Maximum.HasValue && (parsedValue > Maximum))
             {
                 return false;
             }
 
-            inputValue = num;
+            inputValue = parsedValue;
 
-            if (Minimum.HasValue && (num < Minimum))
+            if (Minimum.HasValue && (parsedValue < Minimum))
             {
                 return false;
             }
@@ -505,10 +505,10 @@ namespace Renbevia.ModuleBase.Controls
                     }
                     else
                     {
-                        if (int.TryParse(savedText, NumberStyles.Integer, CultureInfo.InvariantCulture, out int num) && Validate(num))
+                        if (int.TryParse(savedText, NumberStyles.Integer, CultureInfo.InvariantCulture, out int parsedValue) && Validate(parsedValue))
                         {
-                            inputValue = num;
-                            SetValue(ValueProperty, num);
+                            inputValue = parsedValue;
+                            SetValue(ValueProperty, parsedValue);
                         }
                     }
                 }

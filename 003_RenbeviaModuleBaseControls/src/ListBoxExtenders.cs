@@ -103,15 +103,15 @@ namespace Renbevia.ModuleBase.Controls
             obj.SetValue(AutoScrollToCurrentItemProperty, value);
         }
 
-        public static void OnAutoScrollToCurrentItemChanged(DependencyObject s, DependencyPropertyChangedEventArgs e)
+        public static void OnAutoScrollToCurrentItemChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            if (s is ListBox listBox)
+            if (source is ListBox listBox)
             {
                 var itemCollection = listBox.Items;
                 bool autoScroll = (bool)e.NewValue;
 
                 // One handler a list box, so that switching off removes the one switching on added.
-                var eventHandler = AutoScrollToCurrentItemHandlers.GetValue(listBox, _ => new EventHandler((s1, e2) =>
+                var eventHandler = AutoScrollToCurrentItemHandlers.GetValue(listBox, _ => new EventHandler((sender, args) =>
                 {
                     AutoScrollToPosition(listBox, listBox.Items.CurrentPosition);
                 }));
@@ -166,16 +166,16 @@ namespace Renbevia.ModuleBase.Controls
             {
                 if ((bool)e.NewValue)
                 {
-                    ((System.Collections.Specialized.INotifyCollectionChanged)listBox.Items).CollectionChanged += OnSetCurrentItemToLastDdedItemCollectionChanged;
+                    ((System.Collections.Specialized.INotifyCollectionChanged)listBox.Items).CollectionChanged += OnSetCurrentItemToLastAddedItemCollectionChanged;
                 }
                 else
                 {
-                    ((System.Collections.Specialized.INotifyCollectionChanged)listBox.Items).CollectionChanged -= OnSetCurrentItemToLastDdedItemCollectionChanged;
+                    ((System.Collections.Specialized.INotifyCollectionChanged)listBox.Items).CollectionChanged -= OnSetCurrentItemToLastAddedItemCollectionChanged;
                 }
             }
         }
 
-        private static void OnSetCurrentItemToLastDdedItemCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs notifyCollectionChangedEventArgs)
+        private static void OnSetCurrentItemToLastAddedItemCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs notifyCollectionChangedEventArgs)
         {
             var collectionView = sender as ItemCollection;
             collectionView?.MoveCurrentToLast();

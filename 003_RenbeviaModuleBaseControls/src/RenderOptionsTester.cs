@@ -40,9 +40,9 @@ namespace Renbevia.ModuleBase.Controls
                 bitmapScalingModeSelector.SelectionChanged += this.BitmapScalingMode_OnSelectionChanged;
             }
 
-            if (this.GetTemplateChild("ClearTypeHintSelector") is Selector clearTypeHintScalingModeSelector)
+            if (this.GetTemplateChild("ClearTypeHintSelector") is Selector clearTypeHintSelector)
             {
-                clearTypeHintScalingModeSelector.SelectionChanged += this.ClearTypeHint_OnSelectionChanged;
+                clearTypeHintSelector.SelectionChanged += this.ClearTypeHint_OnSelectionChanged;
             }
         }
 
