@@ -113,7 +113,7 @@ namespace Renbevia.ModuleBase.Controls
                             // product that lands just below a whole number from losing a unit.
                             // With two digits, 12.349 gives 1234.9 plus 0.001, floored to 1234,
                             // then 12.34.
-                            number = Math.Floor((double)(number.Value * Convert.ToInt64(Math.Pow(10, NumberCulture.NumberFormat.PercentDecimalDigits)) + 0.001)) / Convert.ToInt64(Math.Pow(10, NumberCulture.NumberFormat.PercentDecimalDigits));
+                            number = Math.Floor(number.Value * Convert.ToInt64(Math.Pow(10, NumberCulture.NumberFormat.PercentDecimalDigits)) + 0.001) / Convert.ToInt64(Math.Pow(10, NumberCulture.NumberFormat.PercentDecimalDigits));
                             // Out-of-range input is rejected without touching Value or Text.
                             if (number > MaxValue || number < MinValue)
                                 return false;
@@ -131,7 +131,7 @@ namespace Renbevia.ModuleBase.Controls
                             return false;
                         }
 
-                    case default(NumberInputMode):
+                    case NumberInputMode.AddOnRightEnd:
                         // In this mode the decimal separator is ignored and digits shift in from
                         // the right. With two digits, "12.345" (a digit typed after 12.34) becomes
                         // 12345, divided by 100 to 123.45.
@@ -289,7 +289,7 @@ namespace Renbevia.ModuleBase.Controls
         {
             get
             {
-                return Convert.ToString(GetValue(CultureProperty)); ;
+                return Convert.ToString(GetValue(CultureProperty));
             }
             set
             {

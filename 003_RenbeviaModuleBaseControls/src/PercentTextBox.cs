@@ -185,7 +185,7 @@ namespace Renbevia.ModuleBase.Controls
         {
             get
             {
-                return (string)GetValue(CultureProperty); ;
+                return (string)GetValue(CultureProperty);
             }
             set
             {
@@ -272,7 +272,7 @@ namespace Renbevia.ModuleBase.Controls
                         return false;
                     }
                 }
-                else if (InputMode == default(NumberInputMode))
+                else if (InputMode == NumberInputMode.AddOnRightEnd)
                 {
                     // Shifting mode drops the separator and reads the digits as a whole number
                     // scaled down, so with two digits "1.234" becomes 1234 and then 12.34.

@@ -335,7 +335,6 @@ namespace Renbevia.ModuleBase.Controls
                 .Take(columnIndex) // Take all width values until the current column.
                 .Reverse() // Reverse widths, to be able to only consider the last, zero width values.
                 .TakeWhile(IsWidthZero) // Only consider the last, zero width values.
-                .Select(width => width)
                 .Sum();
         }
 
