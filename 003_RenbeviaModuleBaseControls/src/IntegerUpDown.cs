@@ -130,7 +130,7 @@ namespace Renbevia.ModuleBase.Controls
                         self.inputTextBox.Text = string.Empty;
                     }
                 }
-                else if (e.NewValue != null)
+                else
                 {
                     self.SetNewValue(e.NewValue);
                 }
@@ -186,8 +186,8 @@ namespace Renbevia.ModuleBase.Controls
                 try
                 {
                     _ = Convert.ToInt32(e.NewValue);
-                    self?.IsValidInput();
-                    if (self != null && self.Value.HasValue)
+                    self.IsValidInput();
+                    if (self.Value.HasValue)
                     {
                         self.Validate(self.Value.Value);
                     }
@@ -219,8 +219,8 @@ namespace Renbevia.ModuleBase.Controls
                 try
                 {
                     _ = Convert.ToInt32(e.NewValue);
-                    self?.IsValidInput();
-                    if (self != null && self.Value.HasValue)
+                    self.IsValidInput();
+                    if (self.Value.HasValue)
                     {
                         self.Validate(self.Value.Value);
                     }
