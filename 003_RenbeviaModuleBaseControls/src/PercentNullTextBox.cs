@@ -344,9 +344,9 @@ namespace Renbevia.ModuleBase.Controls
 
             EventsSubscribed = true;
 
-            GotFocus += SafeTextBox_GotFocus;
-            PreviewMouseLeftButtonDown += SafeTextBox_PreviewMouseLeftButtonDown;
-            PreviewMouseLeftButtonUp += SafeTextBox_PreviewMouseLeftButtonUp;
+            GotFocus += PercentNullTextBox_GotFocus;
+            PreviewMouseLeftButtonDown += PercentNullTextBox_PreviewMouseLeftButtonDown;
+            PreviewMouseLeftButtonUp += PercentNullTextBox_PreviewMouseLeftButtonUp;
 
             Loaded += PercentNullTextBox_Loaded;
             KeyDown += PercentNullTextBox_KeyDown;
@@ -357,7 +357,7 @@ namespace Renbevia.ModuleBase.Controls
         /// selection and leaves select-all to the button release, so the click's own caret
         /// placement happens first.
         /// </summary>
-        private void SafeTextBox_GotFocus(object sender, RoutedEventArgs e)
+        private void PercentNullTextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             if (SelectOnFocus)
             {
@@ -380,7 +380,7 @@ namespace Renbevia.ModuleBase.Controls
         /// Runs before focus moves. A press counts as giving focus only when the box was not yet
         /// focused, so clicks inside an already focused box keep the normal caret behaviour.
         /// </summary>
-        private void SafeTextBox_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void PercentNullTextBox_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             selectionRequested = false;
             if (!this.IsFocused)
@@ -393,7 +393,7 @@ namespace Renbevia.ModuleBase.Controls
         /// Selects all on release only when the release follows a mouse focus and the user did not
         /// drag out a selection.
         /// </summary>
-        private void SafeTextBox_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void PercentNullTextBox_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             isMouseFocus = false;
             if (selectionRequested)
