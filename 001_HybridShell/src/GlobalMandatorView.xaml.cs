@@ -53,7 +53,7 @@ public partial class GlobalMandatorView : UserControl
             string str = string.Format("{0}#{1}", (object) dataContext.GlobalMandatorNumber, (object) dataContext.GlobalMandatorDescription).Base64Encode();
             DataObject data = new DataObject(typeof (string), (object) ("<globalmandatorid=" + str + "/>"));
             data.SetText(dataContext.GlobalMandatorDescription);
-            DragDrop.DoDragDrop((DependencyObject) this, (object) data, DragDropEffects.Link);
+            DragDrop.DoDragDrop(this, data, DragDropEffects.Link);
             this.isDragActive = false;
         }
     }

@@ -33,7 +33,7 @@ public partial class HybridShellMainView : Window
         // of the window). Registered without the tag, which would make the window the top-most tagged
         // view of the module views it hosts.
         this.DataContextChanged += (sender, e) => MvvmHelperService.RegisterViewModelForOtherWindow(this, this);
-        ClientServiceManager.Current.GetService<IHubWindowManager>().RegisterHubWindow(ShellInfrastructureConstants.MainHubId, (Window) this);
+        ClientServiceManager.Current.GetService<IHubWindowManager>().RegisterHubWindow(ShellInfrastructureConstants.MainHubId, this);
     }
 
     protected override void OnSourceInitialized(EventArgs e)
@@ -45,7 +45,7 @@ public partial class HybridShellMainView : Window
     }
 
     private void HookCurrentWindowProcedure(System.Windows.Interop.HwndSourceHook hookMethod) =>
-        (PresentationSource.FromVisual((Visual) this) as System.Windows.Interop.HwndSource).AddHook(hookMethod);
+        (PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource).AddHook(hookMethod);
 
     private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
     {
@@ -74,9 +74,9 @@ public partial class HybridShellMainView : Window
                     {
                         if (!this.AreAllTabsReadyForRelog())
                             return;
-                        if (!(Helpers.GetValueFromPath(this.DataContext, "RelogCommand") is ICommand commandFromPath) || !commandFromPath.CanExecute((object) null))
+                        if (!(Helpers.GetValueFromPath(this.DataContext, "RelogCommand") is ICommand commandFromPath) || !commandFromPath.CanExecute(null))
                             return;
-                        commandFromPath.Execute((object) null);
+                        commandFromPath.Execute(null);
                     }));
                     break;
                 }
@@ -99,7 +99,7 @@ public partial class HybridShellMainView : Window
         return true;
     }
 
-    public ICommand RunHotkeyedModuleCommand => (ICommand) this.runHotkeyedModuleCommandValue ?? (ICommand) (this.runHotkeyedModuleCommandValue = new RelayCommand((Action<object>) (param => this.RunHotkeyedModule(param)), (Func<object, bool>) (param => this.CanRunHotkeyedModule(param))));
+    public ICommand RunHotkeyedModuleCommand => this.runHotkeyedModuleCommandValue ?? (this.runHotkeyedModuleCommandValue = new RelayCommand(param => this.RunHotkeyedModule(param), param => this.CanRunHotkeyedModule(param)));
 
     public bool CanRunHotkeyedModule(object parameter) => this.DataContext != null && this.DataContext is HybridShellMainViewModel && (this.DataContext as HybridShellMainViewModel).RunModuleCommand.CanExecute(parameter);
 
@@ -110,7 +110,7 @@ public partial class HybridShellMainView : Window
         // Counts the hotkey start under the module's startup id. It then runs the module
         // asynchronously at Loaded priority rather than inside the key handler.
         ClientServiceManager.Current.GetService<ICustomerFeedbackService>().IncreaseCounterAsync(this.DataContext, "ModuleStartsViaHotKey", parameter.ToString(), "");
-        this.Dispatcher.InvokeAsync((Action) (() => (this.DataContext as HybridShellMainViewModel).RunModuleCommand.Execute(parameter)), System.Windows.Threading.DispatcherPriority.Loaded);
+        this.Dispatcher.InvokeAsync(() => (this.DataContext as HybridShellMainViewModel).RunModuleCommand.Execute(parameter), System.Windows.Threading.DispatcherPriority.Loaded);
     }
 
     private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -122,15 +122,15 @@ public partial class HybridShellMainView : Window
             // passes the module's UniqueStartupId as the command parameter.
             if (moduleLifecycleInfo.StartupKeyGesture != null && (moduleLifecycleInfo.IsVisibleForCustomers || Helpers.IsInternal() || ClientServiceManager.Current.GetService<IBetaModuleActivationService>().IsBetaModuleEnabled((long) moduleLifecycleInfo.UniqueStartupId)))
             {
-                KeyBinding keyBinding = new KeyBinding((ICommand) this.RunHotkeyedModuleCommand, moduleLifecycleInfo.StartupKeyGesture);
-                keyBinding.CommandParameter = (object) moduleLifecycleInfo.UniqueStartupId;
-                this.InputBindings.Add((InputBinding) keyBinding);
+                KeyBinding keyBinding = new KeyBinding(this.RunHotkeyedModuleCommand, moduleLifecycleInfo.StartupKeyGesture);
+                keyBinding.CommandParameter = moduleLifecycleInfo.UniqueStartupId;
+                this.InputBindings.Add(keyBinding);
             }
         }
         // Setting the menu's DataContext to null and back to the same object makes every binding
         // beneath it re-evaluate.
         object dataContext = this.MainMenu.DataContext;
-        this.MainMenu.DataContext = (object) null;
+        this.MainMenu.DataContext = null;
         this.MainMenu.DataContext = dataContext;
     }
 
@@ -171,8 +171,8 @@ public partial class HybridShellMainView : Window
         // Text, Value and Content are tried in turn, and the first non-null result wins; after
         // them comes the module's legacy context. For example, a TextBox holding "123" yields 123.
         // If every source fails, null is passed on.
-        long? nullable = this.ExtractMandatorNumberFromProperty(originalSource, "Text") ?? this.ExtractMandatorNumberFromProperty(originalSource, "Value") ?? this.ExtractMandatorNumberFromProperty(originalSource, "Content") ?? this.ExtractMandatorNumberFromModuleContext(originalSource);
-        dataContext.ChangeGlobalMandator((object) nullable);
+        long? mandatorNumber = this.ExtractMandatorNumberFromProperty(originalSource, "Text") ?? this.ExtractMandatorNumberFromProperty(originalSource, "Value") ?? this.ExtractMandatorNumberFromProperty(originalSource, "Content") ?? this.ExtractMandatorNumberFromModuleContext(originalSource);
+        dataContext.ChangeGlobalMandator(mandatorNumber);
     }
 
     private long? ExtractMandatorNumberFromModuleContext(FrameworkElement fe)
@@ -193,14 +193,14 @@ public partial class HybridShellMainView : Window
         // The public property is read by name through reflection, so any control type works. Only
         // long values, or strings that parse as long, are accepted; anything else gives null.
         PropertyInfo property = fe.GetType().GetProperty(propertyName);
-        if (property == (PropertyInfo) null)
+        if (property == null)
             return new long?();
-        object obj = property.GetValue((object) fe, (object[]) null);
-        if (obj == null)
+        object propertyValue = property.GetValue(fe, null);
+        if (propertyValue == null)
             return new long?();
-        if (obj is long mandatorNumber)
+        if (propertyValue is long mandatorNumber)
             return this.AssureValidMandatorNumber(mandatorNumber);
-        return obj is string s && long.TryParse(s, out mandatorNumber) ? this.AssureValidMandatorNumber(mandatorNumber) : new long?();
+        return propertyValue is string text && long.TryParse(text, out mandatorNumber) ? this.AssureValidMandatorNumber(mandatorNumber) : new long?();
     }
 
     private long? AssureValidMandatorNumber(long mandatorNumber)

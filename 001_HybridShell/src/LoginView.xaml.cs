@@ -26,14 +26,14 @@ public partial class LoginView : Window
     public string Password
     {
         get => (string) this.GetValue(PasswordProperty);
-        set => this.SetValue(PasswordProperty, (object) value);
+        set => this.SetValue(PasswordProperty, value);
     }
 
     private static void PasswordChangedHandler(DependencyObject source, DependencyPropertyChangedEventArgs e)
     {
         // Writes into the box only when the text differs. A value that came from the box itself is
         // therefore not written back, and the two never loop.
-        if (!((string) e.NewValue != ((LoginView) source).PasswordBox.Password))
+        if ((string) e.NewValue == ((LoginView) source).PasswordBox.Password)
             return;
         ((LoginView) source).PasswordBox.Password = (string) e.NewValue;
     }
@@ -41,12 +41,12 @@ public partial class LoginView : Window
     public string RepeatedNewPassword
     {
         get => (string) this.GetValue(RepeatedNewPasswordProperty);
-        set => this.SetValue(RepeatedNewPasswordProperty, (object) value);
+        set => this.SetValue(RepeatedNewPasswordProperty, value);
     }
 
     private static void RepeatedNewPasswordChangedHandler(DependencyObject source, DependencyPropertyChangedEventArgs e)
     {
-        if (!((string) e.NewValue != ((LoginView) source).RepeatNewPasswordBox.Password))
+        if ((string) e.NewValue == ((LoginView) source).RepeatNewPasswordBox.Password)
             return;
         ((LoginView) source).RepeatNewPasswordBox.Password = (string) e.NewValue;
     }
@@ -54,12 +54,12 @@ public partial class LoginView : Window
     public string NewPassword
     {
         get => (string) this.GetValue(NewPasswordProperty);
-        set => this.SetValue(NewPasswordProperty, (object) value);
+        set => this.SetValue(NewPasswordProperty, value);
     }
 
     private static void NewPasswordChangedHandler(DependencyObject source, DependencyPropertyChangedEventArgs e)
     {
-        if (!((string) e.NewValue != ((LoginView) source).NewPasswordBox.Password))
+        if ((string) e.NewValue == ((LoginView) source).NewPasswordBox.Password)
             return;
         ((LoginView) source).NewPasswordBox.Password = (string) e.NewValue;
     }
@@ -146,10 +146,10 @@ public partial class LoginView : Window
         {
             if (passwordBox.ToolTip != null)
                 return;
-            passwordBox.ToolTip = (object) new System.Windows.Controls.ToolTip()
+            passwordBox.ToolTip = new System.Windows.Controls.ToolTip()
             {
-                Content = (object) "Warnung: CapsLock is eingeschaltet",
-                PlacementTarget = (UIElement) passwordBox,
+                Content = "Warnung: CapsLock is eingeschaltet",
+                PlacementTarget = passwordBox,
                 Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom,
                 IsOpen = true
             };
@@ -159,7 +159,7 @@ public partial class LoginView : Window
             if (!(passwordBox.ToolTip is System.Windows.Controls.ToolTip toolTip))
                 return;
             toolTip.IsOpen = false;
-            passwordBox.ToolTip = (object) null;
+            passwordBox.ToolTip = null;
         }
     }
 

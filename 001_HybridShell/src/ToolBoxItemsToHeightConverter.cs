@@ -52,7 +52,7 @@ namespace HybridShell
             IDictionary<int, int> numberOfItemsPerCategory = GetNumberOfItemsPerDisplayCategory(ToolBoxItems);
             double toolBoxItemsPerColumn = GetRequiredToolBoxItemsPerColumn(numberOfItemsPerCategory, actualToolBoxWidth, minToolBoxItemsPerColumn,
                                                                                 maxToolBoxItemsPerColumn, toolBoxWidthOverhead, itemWidth);
-            toolBoxItemsPerColumn = Math.Min(maxToolBoxItemsPerColumn, (double)toolBoxItemsPerColumn);
+            toolBoxItemsPerColumn = Math.Min(maxToolBoxItemsPerColumn, toolBoxItemsPerColumn);
 
             return MinimumHeight + toolBoxItemsPerColumn * (menuTileWidthFactor + toolBoxItemWidthMargin);
         }

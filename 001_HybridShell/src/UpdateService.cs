@@ -571,8 +571,8 @@ namespace HybridShell
 
             string json = Path.Combine(cachePath, "UpdateHelper", "Updates", "renbevia.json");
 
-            bool condition = VersionDownloadInformation.IsValidUpdateAvailable(json, currentVersion.ToString(), out var updateFile);
-            if (!condition)
+            bool isUpdateAvailable = VersionDownloadInformation.IsValidUpdateAvailable(json, currentVersion.ToString(), out var updateFile);
+            if (!isUpdateAvailable)
             {
                 return false;
             }
