@@ -1,7 +1,7 @@
 namespace HybridShell.MenuStateWebService {
     
     // The message wrappers, bodies and completed-event arguments of the ManagerMenuSoap contract
-    // (RenbeviaStartWebService/HybridShell.cs) in the form the service reference generator writes them.
+    // (ManagerMenuSoap.cs) in the form the service reference generator writes them.
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
