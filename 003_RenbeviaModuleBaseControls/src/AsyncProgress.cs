@@ -41,7 +41,7 @@ namespace Renbevia.ModuleBase.Controls
 
         public object AsyncTask
         {
-            get { return (object)GetValue(AsyncTaskProperty); }
+            get { return GetValue(AsyncTaskProperty); }
             set { SetValue(AsyncTaskProperty, value); }
         }
 

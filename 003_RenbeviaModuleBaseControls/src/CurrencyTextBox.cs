@@ -405,10 +405,6 @@ namespace Renbevia.ModuleBase.Controls
 		{
 			CurrencyTextBox control = d as CurrencyTextBox;
 
-			Boolean allowNull = (Boolean)e.NewValue;
-
-			Double? val = control.Value;
-
 			control.UpdateTextToCurrentNumber();
 		}
 
@@ -421,10 +417,6 @@ namespace Renbevia.ModuleBase.Controls
 		{
 			CurrencyTextBox control = d as CurrencyTextBox;
 
-			Boolean displayZero = (Boolean)e.NewValue;
-
-			Double? val = control.Value;
-
 			control.UpdateTextToCurrentNumber();
 		}
 
@@ -434,10 +426,9 @@ namespace Renbevia.ModuleBase.Controls
 
 		void SwitchCulture(CultureInfo newSourceCulture)
 		{
-			CultureInfo cultureOld = newSourceCulture;
 			double? val = this.Value;
 
-			CultureInfo cultureNew = (CultureInfo)cultureOld.Clone();
+			CultureInfo cultureNew = (CultureInfo)newSourceCulture.Clone();
 			cultureNew.NumberFormat.CurrencySymbol = "";
 
 			numberCulture = cultureNew;

@@ -269,7 +269,7 @@ namespace Renbevia.ModuleBase.Controls
         /// </summary>
         public object ButtonToolTip
         {
-            get { return (object)GetValue(ButtonToolTipProperty); }
+            get { return GetValue(ButtonToolTipProperty); }
             set { SetValue(ButtonToolTipProperty, value); }
         }
 

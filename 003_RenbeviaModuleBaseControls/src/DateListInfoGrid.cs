@@ -391,30 +391,30 @@ namespace Renbevia.ModuleBase.Controls
 
     public class DateListInfoGridPropertyChangedEventArgs : RoutedEventArgs
     {
-        private Object oldValueValue;
-        private Object newValueValue;
-        private DependencyProperty dependencyPropertyValue;
+        private Object oldValue;
+        private Object newValue;
+        private DependencyProperty dependencyProperty;
 
         public Object OldValue
         {
-            get { return oldValueValue; }
+            get { return oldValue; }
         }
 
         public Object NewValue
         {
-            get { return newValueValue; }
+            get { return newValue; }
         }
 
         public DependencyProperty DependencyProperty
         {
-            get { return dependencyPropertyValue; }
+            get { return dependencyProperty; }
         }
 
         public DateListInfoGridPropertyChangedEventArgs(RoutedEvent routedEvent, DependencyProperty dependencyProperty, object oldValue, object newValue)
         {
-            this.dependencyPropertyValue = dependencyProperty;
-            this.oldValueValue = oldValue;
-            this.newValueValue = newValue;
+            this.dependencyProperty = dependencyProperty;
+            this.oldValue = oldValue;
+            this.newValue = newValue;
             this.RoutedEvent = routedEvent;
         }
     }

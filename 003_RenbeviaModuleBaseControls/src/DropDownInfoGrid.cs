@@ -246,7 +246,7 @@ namespace Renbevia.ModuleBase.Controls
 			= DependencyProperty.Register("CommandParameter", typeof(object), typeof(DropDownInfoGrid), null);
 		public object CommandParameter
 		{
-			get { return (object)GetValue(CommandParameterProperty); }
+			get { return GetValue(CommandParameterProperty); }
 			set { SetValue(CommandParameterProperty, value); }
 		}
 		#endregion
