@@ -75,16 +75,16 @@ namespace Renbevia.ModuleBase.Controls
             if (null != oldContent)
             {
                 button.RemoveLogicalChild(oldContent);
-                oldContent.IsVisibleChanged -= OldContent_IsVisibleChanged;
-                oldContent.MouseLeave -= button.OldContent_MouseLeave;
+                oldContent.IsVisibleChanged -= PopupContent_IsVisibleChanged;
+                oldContent.MouseLeave -= button.PopupContent_MouseLeave;
             }
             var newContent = e.NewValue as UIElement;
             if (null != newContent)
             {
                 button.AddLogicalChild(newContent);
                 newContent.SetCurrentValue(FocusManager.IsFocusScopeProperty, true);
-                newContent.IsVisibleChanged += OldContent_IsVisibleChanged;
-                newContent.MouseLeave += button.OldContent_MouseLeave;
+                newContent.IsVisibleChanged += PopupContent_IsVisibleChanged;
+                newContent.MouseLeave += button.PopupContent_MouseLeave;
             }
         }
 
@@ -100,12 +100,12 @@ namespace Renbevia.ModuleBase.Controls
             }
         }
 
-        private void OldContent_MouseLeave(object sender, MouseEventArgs e)
+        private void PopupContent_MouseLeave(object sender, MouseEventArgs e)
         {
             NotifyMouseLeft();
         }
 
-        private static void OldContent_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private static void PopupContent_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue is bool && (bool)e.NewValue)
             {
