@@ -178,9 +178,9 @@ public partial class HybridShellMainView : Window
     private long? ExtractMandatorNumberFromModuleContext(FrameworkElement fe)
     {
         if (fe == null)
-            return new long?();
+            return null;
         if (!(MvvmHelperService.GetTaggedParentView(fe) is StandardViewControl taggedParentView))
-            return new long?();
+            return null;
         return ClientServiceManager.Current.GetService<IModuleService>().GetModuleContext(taggedParentView.DataContext).LegacyContext?.MandatorNumber;
     }
 
@@ -189,23 +189,23 @@ public partial class HybridShellMainView : Window
         string propertyName)
     {
         if (fe == null)
-            return new long?();
+            return null;
         // The public property is read by name through reflection, so any control type works. Only
         // long values, or strings that parse as long, are accepted; anything else gives null.
         PropertyInfo property = fe.GetType().GetProperty(propertyName);
         if (property == null)
-            return new long?();
+            return null;
         object propertyValue = property.GetValue(fe, null);
         if (propertyValue == null)
-            return new long?();
+            return null;
         if (propertyValue is long mandatorNumber)
             return this.AssureValidMandatorNumber(mandatorNumber);
-        return propertyValue is string text && long.TryParse(text, out mandatorNumber) ? this.AssureValidMandatorNumber(mandatorNumber) : new long?();
+        return propertyValue is string text && long.TryParse(text, out mandatorNumber) ? this.AssureValidMandatorNumber(mandatorNumber) : null;
     }
 
     private long? AssureValidMandatorNumber(long mandatorNumber)
     {
         // Keeps 1 through 99998. Zero, negatives and 99999 or more become null.
-        return mandatorNumber <= 0L || mandatorNumber >= 99999L ? new long?() : new long?(mandatorNumber);
+        return mandatorNumber <= 0L || mandatorNumber >= 99999L ? null : mandatorNumber;
     }
 }
