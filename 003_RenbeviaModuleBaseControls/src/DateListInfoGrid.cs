@@ -391,30 +391,30 @@ namespace Renbevia.ModuleBase.Controls
 
     public class DateListInfoGridPropertyChangedEventArgs : RoutedEventArgs
     {
-        private Object oldValue;
-        private Object newValue;
-        private DependencyProperty dependencyProperty;
+        private Object oldValueValue;
+        private Object newValueValue;
+        private DependencyProperty dependencyPropertyValue;
 
         public Object OldValue
         {
-            get { return oldValue; }
+            get { return oldValueValue; }
         }
 
         public Object NewValue
         {
-            get { return newValue; }
+            get { return newValueValue; }
         }
 
         public DependencyProperty DependencyProperty
         {
-            get { return dependencyProperty; }
+            get { return dependencyPropertyValue; }
         }
 
         public DateListInfoGridPropertyChangedEventArgs(RoutedEvent routedEvent, DependencyProperty dependencyProperty, object oldValue, object newValue)
         {
-            this.dependencyProperty = dependencyProperty;
-            this.oldValue = oldValue;
-            this.newValue = newValue;
+            this.dependencyPropertyValue = dependencyProperty;
+            this.oldValueValue = oldValue;
+            this.newValueValue = newValue;
             this.RoutedEvent = routedEvent;
         }
     }

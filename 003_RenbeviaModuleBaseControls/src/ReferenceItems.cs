@@ -10,13 +10,13 @@ namespace Renbevia.ModuleBase.Controls
 {
 	public class StringReferenceItem
 	{
-		private string displayValue;
+		private string displayValueValue;
 		private string referenceValue;
 
 		public string DisplayValue
 		{
-			get { return this.displayValue; }
-			set { this.displayValue = value; }
+			get { return this.displayValueValue; }
+			set { this.displayValueValue = value; }
 		}
 
 		public string Reference
@@ -38,13 +38,13 @@ namespace Renbevia.ModuleBase.Controls
 
 	public class ObjectReferenceItem
 	{
-		private string displayValue;
+		private string displayValueValue;
 		private object referenceValue;
 
 		public string DisplayValue
 		{
-			get { return this.displayValue; }
-			set { this.displayValue = value; }
+			get { return this.displayValueValue; }
+			set { this.displayValueValue = value; }
 		}
 
 		/// <summary>
@@ -69,13 +69,13 @@ namespace Renbevia.ModuleBase.Controls
 
 	public class LongReferenceItem
 	{
-		private string displayValue;
+		private string displayValueValue;
 		private long referenceValue;
 
 		public string DisplayValue
 		{
-			get { return this.displayValue; }
-			set { this.displayValue = value; }
+			get { return this.displayValueValue; }
+			set { this.displayValueValue = value; }
 		}
 
 		public long Reference
